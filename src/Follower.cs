@@ -127,7 +127,7 @@ public class Follower : Character {
                             }
 
                             animator.Play("manualAttack", 0, 0F);
-                        } else if (template.type == PrimaryWeaponType.normal) {
+                        } else if (template.type == PrimaryWeaponType.rifle) {
                             Shoot(mRightWeaponMuzzle);
                             animator.Play("manualAttack", 0, 0F);
                         } else {
@@ -185,9 +185,9 @@ public class Follower : Character {
     public void StartAttack() {
         isAttacking = true;
 
-        // Scatter and normal weapons play "manualAttack" per shot instead of using the IsAttacking
+        // Scatter and rifle weapons play "manualAttack" per shot instead of using the IsAttacking
         // bool.
-        if (template.type != PrimaryWeaponType.scatter && template.type != PrimaryWeaponType.normal) {
+        if (template.type != PrimaryWeaponType.scatter && template.type != PrimaryWeaponType.rifle) {
             animator.SetBool(mAniIsAttackingID, isAttacking);
         }
 

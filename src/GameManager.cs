@@ -784,6 +784,14 @@ public static class GameManager
     {
         return PlayEffect("Effect/ITO/" + name, color, parent, delayDestroy);
     }
+    public static Transform PlayITOEffect(string name, Color color, Transform parent)
+    {
+        return PlayITOEffect(name, color, parent, 0.0f);
+    }
+    public static Transform PlayITOEffect(string name, Color color)
+    {
+        return PlayITOEffect(name, color, null);
+    }
     public static Transform PlayITOEffect(string name, Transform parent, float delayDestroy)
     {
         return PlayEffect("Effect/ITO/" + name, parent, delayDestroy);

@@ -98,7 +98,7 @@ public abstract class IShopManager
         RecommendType recommendtype = levelmanager.level.template.recommendType;
         switch (recommendtype)
         {
-            case RecommendType.Highest:
+            case RecommendType.buy:
                 List<ShopData> candicates = new List<ShopData>();
 
                 InsertValidWeapons(candicates, ShopManagerPrimaryWeapon.Instance.datas, ShopManagerPrimaryWeapon.Instance.selected);

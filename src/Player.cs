@@ -79,7 +79,7 @@ public abstract class Player : Roamer {
         ai = true;
     }
 
-    public void StopAI(bool revert2Idle) {
+    public void StopAI(bool revert2Idle = true) {
         if (revert2Idle) {
             animator.Play("idle");
         }

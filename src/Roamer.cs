@@ -84,7 +84,7 @@ public abstract class Roamer : Character
         animator.SetFloat(mAniSpeedID, agent.velocity.sqrMagnitude);
     }
 
-    public void SetDestination(Vector3 destination, Action callback)
+    public void SetDestination(Vector3 destination, Action callback = null)
     {
         var ds = new List<Vector3>();
         ds.Add(destination);

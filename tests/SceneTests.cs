@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static ScenePrefabs;
+
+/// <summary>
+/// Job 27 (follower and sight), job 32 (combo counter), job 33 (effects and sounds) and job 34
+/// (cheat panel).
+/// </summary>
+public class SceneTests
+{
+    static Follower Armed(string weaponKey, out ShopData weapon)
+    {
+        weapon = ShopManagerPrimaryWeapon.Instance.keyValues[weaponKey];
+        var follower = Follower.Create(null, Color.red);
+        follower.Equip(PrimaryWeaponTemplate.Tem(weaponKey), weapon.attributeSet);
+        return follower;
+    }
+
+    [Fact]
+    public void FollowerFiresAtItsRateOnceAimedAndItsBulletsHitEntities()
+    {
+        Scene();
+        var follower = Armed("1001", out var rifle);
+        int atk = (int)rifle.attributeSet[AttributeType.atk].value;
+        float hz = rifle.attributeSet[AttributeType.atk_hz].value;
+        var mopper = Monster("1002", new Vector3(0, 0, 8), false);
+        var intervals = new List<float>();
+        follower.onAttack = intervals.Add;
+
+        follower.targetPoint = mopper.center;
+        follower.StartAttack();
+        TestGame.Seconds(1f);
+        follower.StopAttack();
+        TestGame.Seconds(1f);
+
+        Assert.Equal(mopper.center, follower.aimIK.solver.IKPosition);
+        Assert.Equal(1 / hz, intervals[0], 4);
+        // The first volley waits for the aim weight to reach 1 (0.125 s).
+        Assert.InRange(intervals.Count, (int)(hz * 0.875f), (int)hz + 1);
+        Assert.Equal(60 - intervals.Count * atk, mopper.hp);
+    }
+
+    [Fact]
+    public void FollowerBulletsThatMissPaintTheFloor()
+    {
+        Scene();
+        var follower = Armed("1001", out _);
+        follower.transform.rotation = Quaternion.Euler(20, 0, 0);
+        follower.StartAttack();
+        TestGame.Seconds(1f);
+
+        Assert.NotEmpty(SplatManager.instance.splats);
+        Assert.All(SplatManager.instance.splats, p => Assert.Equal(0f, p.y, 3));
+    }
+
+    [Fact]
+    public void WaterGunStreamsAColumnThatHitsAtItsRateUntilStopped()
+    {
+        Scene();
+        var follower = Armed("1003", out var water);
+        int atk = (int)water.attributeSet[AttributeType.atk].value;
+        var mopper = Monster("1002", new Vector3(0, 0, 3), false);
+        int volleys = 0;
+        follower.onAttack = interval => volleys++;
+
+        follower.StartAttack();
+        TestGame.Seconds(0.5f);
+        follower.StopAttack();
+        int hp = mopper.hp;
+        TestGame.Seconds(0.5f);
+
+        Assert.Equal(0, volleys);
+        Assert.InRange(hp, 1, 60 - atk);
+        Assert.Equal(0, (60 - hp) % atk);
+        Assert.Equal(hp, mopper.hp);
+    }
+
+    [Fact]
+    public void SightLocksOnTheMonsterInItsAreaAndSpreadsScatterShots()
+    {
+        Scene();
+        var sight = GameSceneSightRange.Create(YHUtils.RootCanvas.transform);
+        Vector3 left = Vector3.zero, right = Vector3.zero;
+        Vector3[] pellets = null;
+        sight.onUpdateSightTarget = (l, r, s) => { left = l; right = r; pellets = s; };
+        var mopper = Monster("1002", new Vector3(0.3f, 0, 5), false);
+
+        sight.template = PrimaryWeaponTemplate.Tem("1001");
+        sight.Launch();
+        TestGame.Frames(1);
+        Assert.Equal(mopper.center, left);
+        Assert.Equal(left, right);
+        Assert.Null(pellets);
+
+        sight.template = PrimaryWeaponTemplate.Tem("1004");
+        TestGame.Frames(1);
+        Assert.Equal(16, pellets.Length);
+        Assert.True(pellets.Distinct().Count() > 8);
+        Near(new Vector3(0, 0.5f, 4.5f), left);
+        sight.ExecuteAttack(0.5f);
+        TestGame.Seconds(0.25f);
+        Assert.Equal(0.5f, sight.cccooldownValue_Image.fillAmount, 1);
+
+        sight.Stop();
+        pellets = null;
+        TestGame.Frames(1);
+        Assert.Null(pellets);
+    }
+
+    [Fact]
+    public void ComboCounterCountsHitsAndHidesThreeSecondsAfterTheLast()
+    {
+        Scene();
+        var canvas = YHUtils.RootCanvas.transform;
+        ComboHits.Show(canvas);
+        ComboHits.Show(canvas);
+        var combo = UnityEngine.Object.FindObjectOfType<ComboHits>();
+        Assert.Same(canvas, combo.transform.parent);
+        Assert.Equal("2", combo.cccount_Text.text);
+
+        TestGame.Seconds(2.5f);
+        ComboHits.Show(canvas);
+        TestGame.Seconds(2.5f);
+        Assert.Equal("3", combo.cccount_Text.text);
+        TestGame.Seconds(0.6f);
+        Assert.False(combo);
+
+        ComboHits.Show(canvas);
+        Assert.Equal("1", UnityEngine.Object.FindObjectOfType<ComboHits>().cccount_Text.text);
+    }
+
+    [Fact]
+    public void ItoEffectsTakeColourAndParentAndGoAfterTheirDelay()
+    {
+        Scene();
+        var parent = Node("parent", null, new Vector3(1, 2, 3));
+        var timed = GameManager.PlayITOEffect("special_birth", Color.green, parent.transform, 1f);
+        var kept = GameManager.PlayITOEffect("special_birth", Color.green);
+
+        Assert.Same(parent.transform, timed.parent);
+        Near(new Vector3(1, 2, 3), timed.position);
+        Assert.All(timed.GetComponentsInChildren<ParticleSystem>(), ps => Assert.Equal(Color.green, ps.main.startColor.color));
+        Assert.Equal(2, timed.GetComponentsInChildren<ParticleSystem>().Length);
+        Assert.Null(kept.parent);
+        TestGame.Seconds(0.9f);
+        Assert.True(timed);
+        TestGame.Seconds(0.2f);
+        Assert.False(timed);
+        Assert.True(kept);
+    }
+
+    [Fact]
+    public void Sounds3DArePooledPlacedAndSilentWhenMuted()
+    {
+        Scene();
+        TestGame.Seconds(1.1f);
+        var a = new Vector3(5, 0, 0);
+        var b = new Vector3(-5, 0, 0);
+        GameManager.PlayEffect3D("1025", a);
+        GameManager.PlayEffect3D("1025", b);
+        var playing = SoundsAt(a).Concat(SoundsAt(b)).ToArray();
+        Assert.Equal(2, playing.Length);
+        Assert.All(playing, s => Assert.Same(Resources.Load<AudioClip>("Sound/bullet_hit"), s.clip));
+
+        TestGame.Seconds(1.1f);
+        Assert.Empty(SoundsAt(a));
+        GameManager.PlayEffect3D("1026", a);
+        Assert.Contains(SoundsAt(a).Single(), playing);
+
+        SampleSound2D.IsSoundEffectMute = true;
+        try
+        {
+            GameManager.PlayEffect3D("1026", b);
+            Assert.Empty(SoundsAt(b));
+        }
+        finally
+        {
+            SampleSound2D.IsSoundEffectMute = false;
+        }
+    }
+
+    // The pooled 3D sources, kept across scenes.
+    static IEnumerable<AudioSource> SoundsAt(Vector3 position)
+    {
+        var pool = (List<AudioSource>)typeof(GameManager).GetField("sAudioSourceCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        return pool.Where(s => s.isPlaying && s.transform.position == position).ToArray();
+    }
+
+    [Fact]
+    public void FlashCoinFlightAndDisplayDecorateTheirTargets()
+    {
+        Scene();
+        var model = Node("model", null);
+        var mesh = Node("mesh", model.transform).AddComponent<MeshRenderer>();
+        var skin = Node("skin", model.transform).AddComponent<SkinnedMeshRenderer>();
+        GameManager.PlayFlash(model.transform);
+        var flashes = model.GetComponentsInChildren<ParticleSystem>();
+        Assert.Equal(2, flashes.Length);
+        Assert.Same(mesh, flashes[0].shape.meshRenderer);
+        Assert.Same(skin, flashes[1].shape.skinnedMeshRenderer);
+        Assert.Equal(ParticleSystemShapeType.SkinnedMeshRenderer, flashes[1].shape.shapeType);
+
+        var from = Node("chest", null, new Vector3(0, 1, 2)).transform;
+        GameManager.FlyCoinFrom(from);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<ParticleSystemTarget>());
+        TokenBox.Create(GameManager.popupLayer);
+        GameManager.FlyCoinFrom(from);
+        var coin = UnityEngine.Object.FindObjectOfType<ParticleSystemTarget>();
+        Assert.Same(TokenBox.instance.cccoinIconTransform, coin.Target);
+        TestGame.Seconds(2.1f);
+        Assert.False(coin);
+
+        var image = ViewNode.Add<Image>(YHUtils.RootCanvas.transform, "glow");
+        image.Display();
+        Assert.Same(Resources.Load<Material>("UI/Materials/highlight"), image.material);
+        TestGame.Frames(3, 0.25f);
+        Assert.Equal(8f, image.transform.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void CheatPanelSwitchesOffTheNodeNamedInItsField()
+    {
+        Scene();
+        var door = Node("Door", null);
+        CheatingNodeDebugger.Create();
+        var panel = UnityEngine.Object.FindObjectOfType<CheatingNodeDebugger>();
+        Assert.Same(YHUtils.RootCanvas.transform, panel.transform.parent);
+
+        panel.ccInputField_InputField.text = "Door";
+        panel.cchide_Button.onClick.Invoke();
+        Assert.False(door.activeSelf);
+    }
+}

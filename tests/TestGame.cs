@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine stand-in and the game keep static state, so no test runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Boots the game once as the startup scene would, without the splash, and gives each test an
+/// empty scene and cleared saves.
+/// </summary>
+public static class TestGame
+{
+    static GameApplication sApp;
+
+    public static GameApplication Boot()
+    {
+        GameApplication.StartupScene = "";
+        PlayerPrefs.DeleteAll();
+        if (sApp == null)
+        {
+            sApp = GameApplication.Instance;
+            Object.DontDestroyOnLoad(sApp.gameObject);
+        }
+        SceneManager.LoadScene("Test");
+        return sApp;
+    }
+
+    public static void Frames(int count, float deltaTime = 1f / 30f)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineLoop.Step(deltaTime);
+        }
+    }
+
+    public static void Seconds(float seconds, float deltaTime = 1f / 30f)
+    {
+        Frames(Mathf.CeilToInt(seconds / deltaTime), deltaTime);
+    }
+}
