@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class SplatManager
 {
-    public static SplatManager instance = new SplatManager();
+    public static readonly SplatManager instance = new SplatManager();
 
     public readonly List<Vector3> splats = new List<Vector3>();
 

@@ -36,6 +36,6 @@ public static class TestGame
 
     public static void Seconds(float seconds, float deltaTime = 1f / 30f)
     {
-        Frames(Mathf.CeilToInt(seconds / deltaTime), deltaTime);
+        Frames((int)System.Math.Ceiling(seconds / deltaTime), deltaTime);
     }
 }
