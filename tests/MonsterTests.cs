@@ -8,8 +8,13 @@ using static ScenePrefabs;
 /// Job 25 (monsters) and job 26 (player), with the rules they rest on. Scenes run at level "2"
 /// (hp factors 1.5); animation clips ending and animation events are sent as the engine would.
 /// </summary>
-public class MonsterSceneTests
+public class MonsterSceneTests : IDisposable
 {
+    public void Dispose()
+    {
+        Done();
+    }
+
     static bool InState(Character character, string state)
     {
         return character.animator.GetCurrentAnimatorStateInfo(0).IsName(state);
@@ -89,7 +94,7 @@ public class MonsterSceneTests
         Scene();
         var player = Player(Vector3.zero);
         var umbrella = Monster("1005", new Vector3(0, 0, 5));
-        umbrella.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        umbrella.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
 
         Fire(umbrella);
         Assert.Equal(90, player.hp);

@@ -9,8 +9,13 @@ using static ScenePrefabs;
 /// Job 28 (interactive props), job 29 (obstacles and hidden props), job 30 (skill missile) and
 /// job 31 (splat decals). Scenes run at level "2" (hp and attack factors 1.5).
 /// </summary>
-public class PropSceneTests
+public class PropSceneTests : IDisposable
 {
+    public void Dispose()
+    {
+        Done();
+    }
+
     [Fact]
     public void EnemyTurretFiresAtOnceUntilAHitKillsItsRider()
     {
@@ -272,7 +277,7 @@ public class PropSceneTests
         missile.atk = 25;
         missile.damageRange = 2;
         missile.target = target;
-        missile.color = Color.yellow;
+        missile.color = new Color(1, 1, 0, 1);
 
         missile.Shoot(new Vector3(0, 1, 0), new Vector3(1, 1, 0));
         TestGame.Seconds(2f);
@@ -295,7 +300,7 @@ public class PropSceneTests
         });
         TestGame.Frames(1);
         Near(new Vector3(0, 1, 2.9f), decal.transform.position);
-        Near(Vector3.back, decal.transform.forward);
+        Near(new Vector3(0, 0, -1), decal.transform.forward);
         Assert.Same(wall.transform, decal.transform.parent);
         Assert.Equal(25, decal.transform.childCount);
 
@@ -319,7 +324,7 @@ public class PropSceneTests
     {
         Scene();
         Physics.Raycast(new Vector3(2, 1, 2), Vector3.down, out RaycastHit hit);
-        SplatAnimatedNode.Create(hit, new Texture(), new Texture(), Color.blue, 0.2f);
+        SplatAnimatedNode.Create(hit, new Texture(), new Texture(), new Color(0, 0, 1, 1), 0.2f);
         var node = UnityEngine.Object.FindObjectOfType<SplatAnimatedNode>();
 
         TestGame.Seconds(0.3f);

@@ -15,9 +15,17 @@ public static class ScenePrefabs
 {
     public const int MonsterLayer = 8, PlayerLayer = 11;
 
-    /// <summary>Boots an empty scene at the given level index (1 = level "2", hp factors 1.5).</summary>
+    static TextWriter sOut;
+    static StringWriter sLog;
+
+    /// <summary>Boots an empty scene at the given level index (1 = level "2", hp factors 1.5). The engine
+    /// logs an exception thrown in a message and goes on, so the log is kept for <see cref="Done"/>.</summary>
     public static void Scene(int levelIndex = 1)
     {
+        Done();
+        sOut = Console.Out;
+        sLog = new StringWriter();
+        Console.SetOut(sLog);
         TestGame.Boot();
         TestGame.Frames(6);
         PlayerPrefs.SetInt("levelIndex", levelIndex);
@@ -31,6 +39,16 @@ public static class ScenePrefabs
         canvas.worldCamera = camera;
         Box("floor", null, new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
         new GameObject("GameScene").AddComponent<GameScene>().enabled = false;
+    }
+
+    /// <summary>Fails if the scene logged an error.</summary>
+    public static void Done()
+    {
+        if (sLog == null) return;
+        Console.SetOut(sOut);
+        string log = sLog.ToString();
+        sLog = null;
+        Assert.DoesNotContain("Error:", log);
     }
 
     public static void Near(Vector3 expected, Vector3 actual)
@@ -119,7 +137,7 @@ public static class ScenePrefabs
         Node("WeaponMountPoint", player.transform, new Vector3(0.3f, 0.5f, 0.3f));
 
         var rider = Prefab("Entities/Character/monster_battery");
-        Node("enamy_1", rider.transform).AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material { color = Color.green };
+        Node("enamy_1", rider.transform).AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material { color = new Color(0, 1, 0, 1) };
 
         // Follower: weapon mount points and aim nodes; a weapon's first child is its muzzle.
         var follower = Prefab("Entities/Character/follower");
@@ -163,7 +181,7 @@ public static class ScenePrefabs
 
     public static PlayerDoll Player(Vector3 position, int hp = 100, int atk = 10, float pursueRange = 5)
     {
-        var player = PlayerDoll.Create(null, Color.red, hp, atk, pursueRange);
+        var player = PlayerDoll.Create(null, new Color(1, 0, 0, 1), hp, atk, pursueRange);
         player.transform.position = position;
         return player;
     }

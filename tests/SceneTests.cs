@@ -11,12 +11,17 @@ using static ScenePrefabs;
 /// Job 27 (follower and sight), job 32 (combo counter), job 33 (effects and sounds) and job 34
 /// (cheat panel).
 /// </summary>
-public class SceneTests
+public class SceneTests : IDisposable
 {
+    public void Dispose()
+    {
+        Done();
+    }
+
     static Follower Armed(string weaponKey, out ShopData weapon)
     {
         weapon = ShopManagerPrimaryWeapon.Instance.keyValues[weaponKey];
-        var follower = Follower.Create(null, Color.red);
+        var follower = Follower.Create(null, new Color(1, 0, 0, 1));
         follower.Equip(PrimaryWeaponTemplate.Tem(weaponKey), weapon.attributeSet);
         return follower;
     }
@@ -50,7 +55,7 @@ public class SceneTests
     {
         Scene();
         var follower = Armed("1001", out _);
-        follower.transform.rotation = Quaternion.Euler(20, 0, 0);
+        follower.transform.rotation = Quaternion.Euler(10, 0, 0);
         follower.StartAttack();
         TestGame.Seconds(1f);
 
@@ -139,12 +144,12 @@ public class SceneTests
     {
         Scene();
         var parent = Node("parent", null, new Vector3(1, 2, 3));
-        var timed = GameManager.PlayITOEffect("special_birth", Color.green, parent.transform, 1f);
-        var kept = GameManager.PlayITOEffect("special_birth", Color.green);
+        var timed = GameManager.PlayITOEffect("special_birth", new Color(0, 1, 0, 1), parent.transform, 1f);
+        var kept = GameManager.PlayITOEffect("special_birth", new Color(0, 1, 0, 1));
 
         Assert.Same(parent.transform, timed.parent);
         Near(new Vector3(1, 2, 3), timed.position);
-        Assert.All(timed.GetComponentsInChildren<ParticleSystem>(), ps => Assert.Equal(Color.green, ps.main.startColor.color));
+        Assert.All(timed.GetComponentsInChildren<ParticleSystem>(), ps => Assert.Equal(new Color(0, 1, 0, 1), ps.main.startColor.color));
         Assert.Equal(2, timed.GetComponentsInChildren<ParticleSystem>().Length);
         Assert.Null(kept.parent);
         TestGame.Seconds(0.9f);

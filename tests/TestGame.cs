@@ -11,19 +11,14 @@ using Xunit;
 /// </summary>
 public static class TestGame
 {
-    static GameApplication sApp;
-
     public static GameApplication Boot()
     {
         GameApplication.StartupScene = "";
         PlayerPrefs.DeleteAll();
-        if (sApp == null)
-        {
-            sApp = GameApplication.Instance;
-            Object.DontDestroyOnLoad(sApp.gameObject);
-        }
+        // The app object is kept across scenes (DontDestroyOnLoad), as on a device.
+        GameApplication app = GameApplication.Instance;
         SceneManager.LoadScene("Test");
-        return sApp;
+        return app;
     }
 
     public static void Frames(int count, float deltaTime = 1f / 30f)
