@@ -1,47 +1,10 @@
 using System;
-using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
-/// Asks whether to upgrade the turret: yes plays the rewarded ad and the callback gets whether
-/// it was watched; no gives false. The panel closes either way.
+/// Asks whether to upgrade the turret for a rewarded ad.
 /// </summary>
-public class BatteryUpgradePanel : MonoBehaviour {
-    Button myes_Button;
-    public Button ccyes_Button { get {
-            if (myes_Button == null) myes_Button = transform.Find("yes").GetComponent<Button>();
-            return myes_Button;
-        } }
-    Button mno_Button;
-    public Button ccno_Button { get {
-            if (mno_Button == null) mno_Button = transform.Find("no").GetComponent<Button>();
-            return mno_Button;
-        } }
-
-    Action<bool> mOnResult;
-
+public class BatteryUpgradePanel : AdConfirmPanel {
     public static void Create(Action<bool> onResult) {
-        var root = ViewNode.Add<RectTransform>(GameManager.popupLayer, "BatteryUpgradePanel");
-        ViewNode.Add<Button>(root, "yes");
-        ViewNode.Add<Button>(root, "no");
-        root.gameObject.AddComponent<BatteryUpgradePanel>().mOnResult = onResult;
-    }
-
-    void Awake() {
-        ccyes_Button.onClick.AddListener(OnClickYes);
-        ccno_Button.onClick.AddListener(OnClickNo);
-    }
-
-    void OnClickYes() {
-        GameManager.PlayRewardsVideoAds(GameManager.eAdsTag.reward_battery_upgrade, Close);
-    }
-
-    void OnClickNo() {
-        Close(false);
-    }
-
-    void Close(bool result) {
-        Destroy(gameObject);
-        mOnResult?.Invoke(result);
+        Create<BatteryUpgradePanel>(GameManager.eAdsTag.reward_battery_upgrade, onResult);
     }
 }

@@ -104,6 +104,27 @@ public class MonsterSceneTests : IDisposable
     }
 
     [Fact]
+    public void SlimePaintsItsTrailAndWhereItStrikesInADarkerTone()
+    {
+        Scene();
+        var player = Player(Vector3.zero);
+        var slime = Monster("1003", new Vector3(0, 0, 4));
+        var tone = slime.bodyColor;
+        Near(new Vector3(0.15f, 0.45f, 0.75f), new Vector3(tone.r, tone.g, tone.b));
+        Assert.Equal(1f, tone.a);
+
+        TestGame.Seconds(1f);
+        var splats = SplatManager.instance.splats;
+        int trail = splats.Count;
+        Assert.InRange(trail, 15, 30);
+        Assert.All(splats, p => Assert.InRange(p.z, 1.4f, 4f));
+        Fire(slime);
+        Assert.Equal(92, player.hp);
+        Assert.Equal(trail + 1, splats.Count);
+        Near(slime.transform.position + new Vector3(0, 0, -1), splats.Last());
+    }
+
+    [Fact]
     public void SlimeSplitsIntoItsChildrenOnARingAroundIt()
     {
         Scene();
@@ -266,7 +287,7 @@ public class MonsterSceneTests : IDisposable
     public void SeatedPlayerShootsFromTheTurretAndIsReachedFromItsWiderBody()
     {
         Scene();
-        var battery = Battery(Vector3.zero);
+        var battery = Battery<InteractiveBatteryGun>(Vector3.zero);
         battery.Init(false);
         Assert.True(battery.playerCanSit);
         var player = Player(new Vector3(0, 0, -2));

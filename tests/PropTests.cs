@@ -20,7 +20,7 @@ public class PropSceneTests : IDisposable
     public void EnemyTurretFiresAtOnceUntilAHitKillsItsRider()
     {
         Scene();
-        var battery = Battery(Vector3.zero);
+        var battery = Battery<InteractiveBatteryGun>(Vector3.zero);
         var mopper = Monster("1002", new Vector3(0, 0, 5), false);
         battery.Init(true);
         Assert.False(battery.playerCanSit);
@@ -34,6 +34,25 @@ public class PropSceneTests : IDisposable
         TestGame.Frames(1);
         Assert.False(battery.isShooting);
         Assert.True(battery.playerCanSit);
+    }
+
+    [Fact]
+    public void WaterTurretStreamsItsColumnWhileShooting()
+    {
+        Scene();
+        var turret = Battery<InteractiveBatteryWaterColumn>(Vector3.zero);
+        turret.Init(false);
+        var muzzleEffect = turret.muzzle.GetComponentInChildren<ParticleSystem>();
+        var mopper = Monster("1002", new Vector3(0, 0, 4), false);
+        Assert.False(muzzleEffect.isPlaying);
+
+        turret.Shoot(Vector2.zero);
+        Assert.True(muzzleEffect.isPlaying);
+        TestGame.Seconds(0.5f);
+        Assert.False(mopper);
+        turret.StopShoot();
+        Assert.False(muzzleEffect.isPlaying);
+        Assert.False(UnityEngine.Object.FindObjectOfType<WaterColumn>().GetComponent<SkinnedMeshRenderer>().enabled);
     }
 
     [Fact]

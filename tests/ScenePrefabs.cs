@@ -95,7 +95,7 @@ public static class ScenePrefabs
 
     static void Put()
     {
-        foreach (var name in new[] { "splash_ball", "splash_brush", "splash_slime_move", "muzzle_water_gun", "bullet_hitfloor", "gunfire_middle" })
+        foreach (var name in new[] { "splash_ball", "splash_brush", "splash_slime_move", "muzzle_water_gun", "bullet_hitfloor", "gunfire_middle", "splash_hit" })
         {
             Effect("Effect/ITO/" + name);
         }
@@ -106,7 +106,7 @@ public static class ScenePrefabs
         Prefab("Entities/Cache/DottedLine").AddComponent<LineRenderer>();
         Prefab("Entities/Cache/SplatAnimatedNode").AddComponent<SplatAnimatedNode>();
         Prefab("Effect/gold/gold").AddComponent<ParticleSystemTarget>();
-        foreach (var path in new[] { "Entities/Cache/bullet", "Entities/Bullet/bullet_rifle" })
+        foreach (var path in new[] { "Entities/Cache/bullet", "Entities/Bullet/bullet_rifle", "Entities/Bullet/bullet_two_gun", "Entities/Bullet/bullet_scatter" })
         {
             var bullet = Prefab(path);
             bullet.AddComponent<MeshRenderer>();
@@ -145,14 +145,15 @@ public static class ScenePrefabs
         follower.AddComponent<Animator>();
         follower.AddComponent<NavMeshAgent>();
         follower.AddComponent<AimIK>();
-        foreach (var name in new[] { "forward", "nozzle_l", "nozzle_r", "weapon_r_L" }) Node(name, follower.transform, new Vector3(0, 0.5f, 0));
-        Node("weapon_r", follower.transform, new Vector3(0, 0.5f, 0));
-        foreach (var path in new[] { "Entities/Weapon/rifle", "Entities/Weapon/water_gun" })
+        foreach (var name in new[] { "forward", "nozzle_l", "nozzle_r" }) Node(name, follower.transform, new Vector3(0, 0.5f, 0));
+        Node("weapon_r", follower.transform, new Vector3(0.3f, 0.5f, 0));
+        Node("weapon_r_L", follower.transform, new Vector3(-0.3f, 0.5f, 0));
+        foreach (var path in new[] { "Entities/Weapon/rifle", "Entities/Weapon/water_gun", "Entities/Weapon/two_gun", "Entities/Weapon/scatter" })
         {
             Node("muzzle", Prefab(path).transform, new Vector3(0, 0, 0.5f));
         }
-        var column = Prefab("Entities/Cache/WaterColumnGun");
-        column.AddComponent<WaterColumn>();
+        Prefab("Entities/Cache/WaterColumnGun").AddComponent<WaterColumn>();
+        Prefab("Entities/Cache/WaterColumn").AddComponent<WaterColumn>();
 
         var sight = Prefab("UI/Prefabs/GameSceneSightRange", true);
         sight.AddComponent<Image>();
@@ -207,9 +208,9 @@ public static class ScenePrefabs
     }
 
     /// <summary>A gun turret: yaw, pitch, recoil and barrel nodes down to the muzzle, and the seat.</summary>
-    public static InteractiveBatteryGun Battery(Vector3 position)
+    public static T Battery<T>(Vector3 position) where T : InteractiveBattery
     {
-        return Prop<InteractiveBatteryGun>("battery", position, go =>
+        return Prop<T>("battery", position, go =>
         {
             go.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
             var barrel = Node("barrel", Node("vertical_1", Node("vertical", Node("horizontal", go.transform, new Vector3(0, 1, 0)).transform).transform).transform);

@@ -51,6 +51,42 @@ public class SceneTests : IDisposable
     }
 
     [Fact]
+    public void TwinGunsAimEachAtItsOwnTargetAndScatterFiresEveryPellet()
+    {
+        Scene();
+        var follower = Armed("1005", out var twin);
+        int atk = (int)twin.attributeSet[AttributeType.atk].value;
+        var left = Monster("1002", new Vector3(-2, 0, 8), false);
+        var right = Monster("1002", new Vector3(2, 0, 8), false);
+        int volleys = 0;
+        follower.onAttack = interval => volleys++;
+        follower.targetPoint = left.center;
+        follower.targetPoint2 = right.center;
+        Volley(follower, ref volleys);
+        Assert.Equal(60 - atk, left.hp);
+        Assert.Equal(60 - atk, right.hp);
+
+        var scatter = ShopManagerPrimaryWeapon.Instance.keyValues["1004"];
+        follower.Equip(PrimaryWeaponTemplate.Tem("1004"), scatter.attributeSet);
+        Box("wall", null, new Vector3(0, 1, 12), new Vector3(20, 10, 0.2f));
+        follower.scatterTargets = Enumerable.Range(0, 16).Select(i => new Vector3(i % 4 - 1.5f, 0.6f + i / 4, 11.9f)).ToArray();
+        SplatManager.instance.splats.Clear();
+        Volley(follower, ref volleys);
+        Assert.Equal(16, SplatManager.instance.splats.Count);
+        Assert.All(follower.scatterTargets, t => Assert.Contains(SplatManager.instance.splats, p => Vector3.Distance(p, t) < 1e-3f));
+    }
+
+    // Attacks for one volley, then lets the bullets land.
+    static void Volley(Follower follower, ref int volleys)
+    {
+        int before = volleys;
+        follower.StartAttack();
+        while (volleys == before) TestGame.Frames(1);
+        follower.StopAttack();
+        TestGame.Seconds(1f);
+    }
+
+    [Fact]
     public void FollowerBulletsThatMissPaintTheFloor()
     {
         Scene();
@@ -110,6 +146,16 @@ public class SceneTests : IDisposable
         sight.ExecuteAttack(0.5f);
         TestGame.Seconds(0.25f);
         Assert.Equal(0.5f, sight.cccooldownValue_Image.fillAmount, 1);
+
+        // Twin sights both lock on the one target; the water gun aims through the centre.
+        sight.template = PrimaryWeaponTemplate.Tem("1005");
+        Near(new Vector3(32, 0, 0), sight.ccrightSightTransform.localPosition);
+        TestGame.Frames(1);
+        Assert.Equal(mopper.center, left);
+        Assert.Equal(mopper.center, right);
+        sight.template = PrimaryWeaponTemplate.Tem("1003");
+        TestGame.Frames(1);
+        Near(new Vector3(0, 0.5f, 4.5f), right);
 
         sight.Stop();
         pellets = null;
