@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
-using ALVOFEN;
 using Xunit;
 
 /// <summary>
@@ -105,7 +104,6 @@ public class MetaTests
 
         SetLevelIndex(5);
         play();
-        TestGame.Frames(1);
         Assert.Equal(1, PlayerPrefs.GetInt(today));
 
         play(); // the cooldown restarted when the ad closed
@@ -121,7 +119,22 @@ public class MetaTests
         TestGame.Frames(1, 61f);
         play(); // today's quota is used up
         Assert.Equal(0, PlayerPrefs.GetInt(today));
-        Assert.Equal(6, callbacks);
+
+        string open = ABTestManager.abtValue + "_" + tag + "_open";
+        app.SetRemote(open, false);
+        try
+        {
+            GameManager.InitAdsControlInformation(); // as when remote parameters arrive; refills today's quota
+            int refilled = PlayerPrefs.GetInt(today);
+            play();
+            Assert.Equal(refilled, PlayerPrefs.GetInt(today));
+        }
+        finally
+        {
+            app.SetRemote(open, true);
+            GameManager.InitAdsControlInformation();
+        }
+        Assert.Equal(7, callbacks);
     }
 
     // Job 8
@@ -141,12 +154,10 @@ public class MetaTests
         app.incentivizedAvailable = true;
         app.incentivizedRewarded = false;
         GameManager.PlayRewardsVideoAds(tag, outcomes.Add);
-        TestGame.Frames(1);
         Assert.True(TipShown(GameManager.GetText("@1005")));
 
         app.incentivizedRewarded = true;
         GameManager.PlayRewardsVideoAds(tag, outcomes.Add);
-        TestGame.Frames(1);
 
         Assert.Equal(new[] { false, false, true }, outcomes);
         Assert.Equal(1, PlayerPrefs.GetInt("playRewardsVideoTimes"));
@@ -292,6 +303,7 @@ public class MetaTests
         Assert.Equal(GameManager.config.shopSkillWeaponList.Count, ShopManagerSkill.Instance.datas.Count);
         Assert.Same(primary.datas[0], primary.selected);
         Assert.Null(ShopManagerSecondaryWeapon.Instance.selected);
+        Assert.Equal(0, ShopManagerSecondaryWeapon.Instance.selectedIndex);
 
         var seen = new List<ShopData>();
         Action<ShopData> onSeen = seen.Add;
@@ -410,6 +422,8 @@ public class MetaTests
         var first = ShopManagerPrimaryWeapon.Instance.keyValues[level.template.resultRecommendedPrimaryWeapon.key];
         Assert.Same(first, IShopManager.GetNewWeapon(level, false));
         Assert.Null(IShopManager.GetNewWeapon(level, true));
+        var locked = IShopManager.GetNewWeapon(level.next, true);
+        Assert.Same(level.next.template.resultRecommendedPrimaryWeapon, ((ShopDataPrimaryWeapon)locked).template);
         Assert.Same(ShopManagerPrimaryWeapon.Instance.datas[1], IShopManager.purchasablePrimaryWeapon);
         Assert.Same(ShopManagerSecondaryWeapon.Instance.datas[0], IShopManager.purchasableSecondaryWeapon);
         Assert.Same(ShopManagerSkill.Instance.datas[0], IShopManager.purchasableSkillWeapon);

@@ -26,6 +26,7 @@ public class MonsterSceneTests : IDisposable
         Scene();
         var player = Player(Vector3.zero);
         var mopper = Monster("1002", new Vector3(0, 0, 6));
+        // hp 40 by the level's monsterHPfactor 1.5.
         Assert.Equal(60, mopper.hp);
 
         TestGame.Seconds(1.8f);

@@ -207,7 +207,7 @@ public static class ScenePrefabs
         return prop;
     }
 
-    /// <summary>A gun turret: yaw, pitch, recoil and barrel nodes down to the muzzle, and the seat.</summary>
+    /// <summary>A turret: yaw, pitch, recoil and barrel nodes down to the muzzle, and the seat.</summary>
     public static T Battery<T>(Vector3 position) where T : InteractiveBattery
     {
         return Prop<T>("battery", position, go =>

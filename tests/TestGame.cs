@@ -11,6 +11,13 @@ using Xunit;
 /// </summary>
 public static class TestGame
 {
+    // Saves of a test run go to a file of its own.
+    static TestGame()
+    {
+        System.Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH",
+            System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".txt"));
+    }
+
     public static GameApplication Boot()
     {
         GameApplication.StartupScene = "";
