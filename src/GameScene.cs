@@ -35,7 +35,6 @@ public class GameScene : MonoBehaviour {
 
         mSight = GameSceneSightRange.Create(YHUtils.RootCanvas.transform);
         mSight.template = weapon.template;
-        mSight.Stop();
         mSight.onUpdateSightTarget = (left, right, scatter) => {
             mFollower.targetPoint = left;
             mFollower.targetPoint2 = right;

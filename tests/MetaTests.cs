@@ -8,25 +8,38 @@ using Xunit;
 
 /// <summary>
 /// The meta game as GameManager.Init joins it (jobs 6–19): wallet, ads, analytics, sign-in,
-/// settings and texts, shop, upgrades, recommendations, attributes, talents, levels and the
-/// weapons a run plays with. Each test starts from a fresh install: cleared saves, a level manager
-/// and shop managers rebuilt from them.
+/// settings and texts, shop, upgrades, recommendations, attributes, levels and the
+/// weapons a run plays with (job 17, talents, is in ConfigTests). Each test starts from a fresh
+/// install: cleared saves, a level manager and shop managers rebuilt from them; and leaves none of
+/// its cached state or ad outcomes to the next.
 /// </summary>
-public class MetaTests
+public class MetaTests : IDisposable
 {
     static GameApplication Fresh()
     {
         var app = TestGame.Boot();
         // The remote parameters arrive on the first frame and refill today's ad quotas.
         TestGame.Frames(1);
+        ForgetCaches();
+        return app;
+    }
+
+    // The level manager and the shop managers keep the level index, the selection and the items'
+    // ownership and level in cached instances; the next access rebuilds them from the saves.
+    static void ForgetCaches()
+    {
         LevelManager.sInstance = null;
-        // The shop managers keep their items (ownership, level) in a cached instance; a fresh
-        // install starts without one.
         foreach (var type in new[] { typeof(ShopManagerPrimaryWeapon), typeof(ShopManagerSecondaryWeapon), typeof(ShopManagerSkill) })
         {
             type.BaseType.GetField("sInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
-        return app;
+    }
+
+    public void Dispose()
+    {
+        ForgetCaches();
+        var app = GameApplication.Instance;
+        app.interstitialAvailable = app.incentivizedAvailable = app.incentivizedRewarded = false;
     }
 
     static void SetLevelIndex(int index)
@@ -503,37 +516,6 @@ public class MetaTests
         }
         Assert.Equal(10, before[AttributeType.atk].value);
         Assert.Null(before[AttributeType.hp]);
-    }
-
-    // Job 17
-    [Fact]
-    public void SavedTalentsBecomeGlobalBonuses()
-    {
-        var app = Fresh();
-        var hpTalent = TalentTemplate.Lis().First(t => t.attributeUnit.type == AttributeType.hp);
-        var discountTalent = TalentTemplate.Lis().First(t => t.attributeUnit.type == AttributeType.upgrade_discount);
-        float hp = GameManager.commonAttributeSet[AttributeType.hp].value;
-        var weapon = ShopManagerPrimaryWeapon.Instance.selected;
-        float discount = weapon.attributeSet[AttributeType.upgrade_discount].value;
-        PlayerPrefs.SetInt("talent_" + hpTalent.key, 2);
-        PlayerPrefs.SetInt("talent_" + discountTalent.key, 1);
-        try
-        {
-            TalentManager.instance.Init();
-            Assert.Equal(hp + hpTalent.levelList[1].attributeValue, GameManager.commonAttributeSet[AttributeType.hp].value);
-            Assert.Equal(discount * discountTalent.levelList[0].attributeValue, weapon.attributeSet[AttributeType.upgrade_discount].value, 4);
-            var later = new ShopManagerSecondaryWeapon().datas[0].attributeSet[AttributeType.upgrade_discount];
-            Assert.Equal(later.baseValue * discountTalent.levelList[0].attributeValue, later.value, 4);
-
-            GameManager.TrackUpgradeTalent("lottery", TalentManager.instance.talents.First(t => t.template == hpTalent));
-            Assert.Equal(2, app.analytics.Last().Value["talent_lev"]);
-        }
-        finally
-        {
-            PlayerPrefs.DeleteAll();
-            TalentManager.instance.Init();
-        }
-        Assert.Equal(hp, GameManager.commonAttributeSet[AttributeType.hp].value);
     }
 
     // Job 18
