@@ -75,19 +75,15 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { mParameters[id] = value ? 1f : 0f; }
-        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { mParameters[id] = value; }
-        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
         public void SetInteger(int id, int value) { mParameters[id] = value; }
         // A trigger stays set: no transition consumes it.
         public void SetTrigger(string name) { mParameters[StringToHash(name)] = 1f; }
 
         public bool GetBool(string name) { return GetFloat(name) != 0f; }
         public float GetFloat(string name) { mParameters.TryGetValue(StringToHash(name), out float v); return v; }
-        public int GetInteger(string name) { return (int)GetFloat(name); }
 
         public void SetLayerWeight(int layerIndex, float weight) { mLayerWeights[layerIndex] = weight; }
-        public float GetLayerWeight(int layerIndex) { return mLayerWeights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f; }
 
         void ITicked.Tick(float deltaTime)
         {

@@ -6,8 +6,6 @@ namespace UnityEngine.AI
     public enum NavMeshPathStatus
     {
         PathComplete = 0,
-        PathPartial = 1,
-        PathInvalid = 2,
     }
 
     public enum NavMeshObstacleShape

@@ -5,7 +5,6 @@ namespace UnityEngine
     public enum ParticleSystemShapeType
     {
         Cone,
-        MeshRenderer,
         SkinnedMeshRenderer,
     }
 

@@ -100,8 +100,6 @@ namespace UnityEngine
     {
         Vector3[] mPositions = new Vector3[2];
 
-        public int positionCount { get { return mPositions.Length; } }
-
         public Vector3 GetPosition(int index) { return mPositions[index]; }
 
         public void SetPosition(int index, Vector3 position)

@@ -115,8 +115,6 @@ namespace UnityEngine
             return Divide(Quaternion.Inverse(mLocalRotation) * (p - mLocalPosition), mLocalScale);
         }
 
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
         // A zero scale gives zero rather than infinity.
         static Vector3 Divide(Vector3 a, Vector3 b)
         {

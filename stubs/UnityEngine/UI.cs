@@ -25,8 +25,6 @@ namespace UnityEngine.UI
         {
             Simple,
             Sliced,
-            Tiled,
-            Filled,
         }
 
         public Sprite sprite { get; set; }
