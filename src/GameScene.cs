@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Level controller on the scene object "GameScene": creates the player, the follower and the
-/// sight, plays the workflow's triggers in order and grants the scene rewards.
+/// sight, plays the workflow's triggers in order and grants the scene rewards. The held mouse button fires the
+/// follower, or the turret while the player is seated in one; the player's death fails the level.
 /// </summary>
 public class GameScene : MonoBehaviour {
     // Read by every InteractiveObject.Awake, so it is set before any prop awakes.
@@ -12,6 +13,9 @@ public class GameScene : MonoBehaviour {
     private Follower mFollower;
     private GameSceneSightRange mSight;
     private bool mAttacking = false;
+    private bool mSeated = false;
+    private bool mBatteryShooting = false;
+    private Vector3 mLastMousePosition;
     private bool mWorkflowStarted = false;
     private float mStartTime;
     private int mKills;
@@ -55,7 +59,23 @@ public class GameScene : MonoBehaviour {
             PlayTrigger(Runtime.instance.mainTrigger);
         }
 
-        SetAttacking(Input.GetMouseButton(0));
+        ApplyInput(Input.GetMouseButton(0));
+    }
+
+    /// <summary>
+    /// The held button fires the turret while the player is seated, turned by the mouse's movement since the last
+    /// frame; otherwise it fires the follower.
+    /// </summary>
+    private void ApplyInput(bool held) {
+        if (mSeated && held) {
+            mBatteryShooting = true;
+            Player.active.BatteryShoot(Input.mousePosition - mLastMousePosition);
+        } else if (mBatteryShooting) {
+            mBatteryShooting = false;
+            Player.active.StopBatteryShoot();
+        }
+        mLastMousePosition = Input.mousePosition;
+        SetAttacking(held && !mSeated);
     }
 
     void OnDestroy() {
@@ -82,6 +102,19 @@ public class GameScene : MonoBehaviour {
 
     private void OnActivePlayerChanged() {
         if (mFollower && Player.active) { mFollower.targetFollowing.target = Player.active.transform; }
+        if (Player.active) {
+            Player.active.onEnterBattery += OnEnterBattery;
+            Player.active.onLeaveBattery += OnLeaveBattery;
+        }
+    }
+
+    private void OnEnterBattery() {
+        mSeated = true;
+    }
+
+    private void OnLeaveBattery() {
+        mSeated = false;
+        mBatteryShooting = false;
     }
 
     private void SetAttacking(bool attacking) {
@@ -110,17 +143,26 @@ public class GameScene : MonoBehaviour {
 
     private void OnTriggerExit(Trigger trigger) {
         trigger.onExit -= OnTriggerExit;
-        PlayTrigger(trigger.next);
+        // A failed level does not go on.
+        if (enabled) { PlayTrigger(trigger.next); }
     }
 
     private void CompleteLevel() {
-        SetAttacking(false);
-        enabled = false;
-
         // Tracked before CompleteGame so the event names the level just played.
-        GameManager.TrackEndPlay(GameManager.EndPlayType.success, Time.time - mStartTime, mKills, 1, "none", 0, "none", 0, 0, 0, 0);
+        EndLevel(GameManager.EndPlayType.success);
         LevelManager.instance.CompleteGame();
         if (Player.active) { Player.active.Win(-Camera.main.transform.forward); }
+    }
+
+    private void FailLevel() {
+        LevelManager.instance.currentLevelfailedTimes++;
+        EndLevel(GameManager.EndPlayType.fail);
+    }
+
+    private void EndLevel(GameManager.EndPlayType result) {
+        ApplyInput(false);
+        enabled = false;
+        GameManager.TrackEndPlay(result, Time.time - mStartTime, mKills, 1, "none", 0, "none", 0, 0, 0, 0);
     }
 
     private void GrantReward(SceneRewardTemplate reward, Transform from) {
@@ -149,6 +191,7 @@ public class GameScene : MonoBehaviour {
         var prop = entity as InteractiveObject;
         if (prop && prop.canComboHit) { ComboHits.Show(YHUtils.RootCanvas.transform); }
         if (entity.hp > 0) { return; }
+        if (entity == Player.active && enabled) { FailLevel(); }
         if (entity.type == Entity.Type.monster) { mKills++; }
         var hidden = entity as HiddenProps;
         if (hidden && hidden.sceneRewardTemplate != null) { GrantReward(hidden.sceneRewardTemplate, hidden.transform); }

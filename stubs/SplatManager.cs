@@ -1,5 +1,6 @@
 // Stand-in for the game's paint renderer SplatManager (global namespace): renderers are not rebuilt, so no
-// texture is painted; it keeps the world points it drew (splats) for tests.
+// texture is painted; it keeps the world points it drew (splats) for tests. A splat pays the splat decal check
+// points within its world radius (size x SplatDecalProjection.worldSplatSizeScale) once: a painted one goes.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,12 +12,24 @@ public class SplatManager
 
     public void Draw(RaycastHit hit, Color color, float size, bool animated)
     {
-        splats.Add(hit.point);
+        Paint(hit.point, size);
     }
 
     public void Draw(RaycastHit hit, Texture splat, Texture heightmap, Color color, float size, float angleDegrees)
     {
-        splats.Add(hit.point);
+        Paint(hit.point, size);
+    }
+
+    void Paint(Vector3 point, float size)
+    {
+        splats.Add(point);
+        foreach (Collider checkPoint in Physics.OverlapSphere(point, size * SplatDecalProjection.worldSplatSizeScale, GameManager.LayerMask_SplatDecalCheckPoint))
+        {
+            var decal = checkPoint.GetComponentInParent<SplatDecalProjection>();
+            Vector3 position = checkPoint.transform.position;
+            Object.DestroyImmediate(checkPoint.gameObject);
+            if (decal) decal.OverlapSubPoint(position);
+        }
     }
 
     public void DrawRay(Ray ray, Color color, float size, bool animated, float maxDistance, string brushResPath)

@@ -19,44 +19,11 @@ public class LevelTests : IDisposable
         Done();
     }
 
-    /// <summary>A KeyPoint with the child nodes build adds; they wake together, as a loaded scene.</summary>
-    static KeyPoint Workflow(Action<Transform> build, string name = "KeyPoint")
-    {
-        var root = ScenePrefabs.Node(name, null);
-        root.SetActive(false);
-        var keyPoint = root.AddComponent<KeyPoint>();
-        build(root.transform);
-        root.SetActive(true);
-        return keyPoint;
-    }
-
-    static T Add<T>(Transform parent, Action<T> set = null, Vector3 position = default(Vector3)) where T : Component
-    {
-        var node = ScenePrefabs.Node(typeof(T).Name, parent, position).AddComponent<T>();
-        set?.Invoke(node);
-        return node;
-    }
-
-    static Wait AddWait(Transform parent, float seconds, Dependency preDependency = null)
-    {
-        return Add<Wait>(parent, w => { w.waitingSeconds = seconds; w.preDependency = preDependency; });
-    }
-
     /// <summary>Sets up the KeyPoints and plays the first one.</summary>
     static void Play(KeyPoint keyPoint)
     {
         TestGame.Frames(1);
         keyPoint.Play();
-    }
-
-    /// <summary>Turns on the scene's level controller (the scene helper leaves it off), rifle in hand.</summary>
-    static GameScene StartLevel()
-    {
-        GameManager.playingPrimaryWeapon = ShopManagerPrimaryWeapon.Instance.keyValues["1001"];
-        var scene = GameObject.Find("GameScene").GetComponent<GameScene>();
-        scene.enabled = true;
-        TestGame.Frames(1);
-        return scene;
     }
 
     static TargetFollowing Rig()
@@ -168,6 +135,74 @@ public class LevelTests : IDisposable
         var jar = Prop<HiddenProps>("jar", new Vector3(3, 0, 0), go => go.AddComponent<BoxCollider>());
         jar.BeAttack(1);
         Assert.Equal(coin + 20, GameManager.coin);
+    }
+
+    [Fact]
+    public void HeldButtonFiresTheTurretWhileThePlayerIsSeatedAndTheFollowerOtherwise()
+    {
+        Scene();
+        Rig();
+        var gun = Battery<InteractiveBatteryGun>(new Vector3(0, 0, 1));
+        Workflow(t =>
+        {
+            var battery = Add<Battery>(t, n => { n.target = gun; n.hasEnemy = false; });
+            battery.onEnterBattery = AddWait(battery.transform, 0.1f);
+            AddWait(battery.onEnterBattery.transform, 0.9f);
+            AddWait(t, 100f);
+        });
+        StartLevel();
+        var follower = Follower.active;
+        Input.SetMouseButton(0, true);
+        TestGame.Frames(2);
+        Assert.True(follower.isAttacking);
+
+        Click("BatteryUpgradePanel", "no");
+        TestGame.Frames(2);
+        Assert.True(gun.isShooting);
+        Assert.False(follower.isAttacking);
+        Input.mousePosition = new Vector3(30, 0, 0);
+        TestGame.Seconds(0.5f);
+        Assert.Equal(30f, gun.horizontal.localEulerAngles.y, 0);
+        Input.SetMouseButton(0, false);
+        TestGame.Frames(1);
+        Assert.False(gun.isShooting);
+
+        Input.SetMouseButton(0, true);
+        TestGame.Seconds(0.6f);
+        Assert.Null(Player.active.transform.parent);
+        Assert.False(gun.isShooting);
+        Assert.True(follower.isAttacking);
+        Input.SetMouseButton(0, false);
+        Input.mousePosition = Vector3.zero;
+    }
+
+    [Fact]
+    public void PlayerKilledByAMonsterFailsTheLevelOnce()
+    {
+        Scene();
+        // The level would be over in 20 s.
+        Workflow(t => AddWait(t, 20f));
+        var app = GameApplication.Instance;
+        int events = app.analytics.Count;
+        StartLevel();
+        var player = Player.active;
+        var mopper = Monster("1002", new Vector3(0, 0, 1.2f));
+        Input.SetMouseButton(0, true);
+        for (int i = 0; i < 20 && player; i++)
+        {
+            Fire(mopper);
+            TestGame.Seconds(1.05f);
+        }
+        Assert.False(player);
+        Assert.False(Follower.active.isAttacking);
+        Input.SetMouseButton(0, false);
+        TestGame.Seconds(5f);
+
+        var ends = app.analytics.Skip(events).Where(e => e.Key == "gt_end_play").ToList();
+        Assert.Equal("fail", Assert.Single(ends).Value["result"]);
+        Assert.Equal(1, ends[0].Value["failTimes"]);
+        Assert.Equal(1, LevelManager.instance.currentLevelfailedTimes);
+        Assert.Equal(1, LevelManager.instance.levelIndex);
     }
 
     // Job 21 and the node life-cycle rules

@@ -176,6 +176,8 @@ public class MetaTests : IDisposable
         Assert.Equal(1, PlayerPrefs.GetInt("playRewardsVideoTimes"));
         Assert.Equal(new[] { "failed", "interrupt", "success" }, Since(app, from, "gt_ad_show_end").Select(p => p["result"]));
         Assert.Equal(3, Since(app, from, "gt_ad_button_click").Count);
+        app.ClickAd();
+        Assert.Equal(tag.ToString(), Assert.Single(Since(app, from, "gt_ad_click"))["ad_position"]);
     }
 
     // Job 8

@@ -308,34 +308,43 @@ public class PropSceneTests : IDisposable
     }
 
     [Fact]
-    public void SplatDecalProjectsOntoAWallLaysCheckPointsAndRaisesItsReward()
+    public void SplatDecalProjectsOntoAWallAndPaintOverItsCheckPointsPaysEachOnce()
     {
         Scene();
-        var wall = Box("wall", null, new Vector3(0, 1, 3), new Vector3(6, 4, 0.2f));
-        var decal = Prop<SplatDecalProjection>("decal", new Vector3(0, 1, 0), null, d =>
+        var checkPoint = Prefab("Entities/Cache/SplatDecalCheckPoint");
+        checkPoint.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+        checkPoint.layer = 11;
+        Workflow(t => AddWait(t, 100f));
+        var wall = Box("wall", null, new Vector3(0, 1, 12), new Vector3(6, 4, 0.2f));
+        var decal = Prop<SplatDecalProjection>("decal", new Vector3(0, 1, 9), null, d =>
         {
             d.ghost = new[] { new Texture() };
             d.decal = new[] { new Texture() };
+            d.transform.forward = Vector3.forward;
         });
-        TestGame.Frames(1);
-        Near(new Vector3(0, 1, 2.9f), decal.transform.position);
+        Camera.main.transform.position = new Vector3(0, 3, -6);
+        Camera.main.transform.LookAt(new Vector3(0, 1, 11.9f));
+        StartLevel();
+        Near(new Vector3(0, 1, 11.9f), decal.transform.position);
         Near(new Vector3(0, 0, -1), decal.transform.forward);
         Assert.Same(wall.transform, decal.transform.parent);
         Assert.Equal(25, decal.transform.childCount);
 
-        SplatDecalProjection got = null;
-        Action<SplatDecalProjection, Vector3> onReward = (d, p) => got = d;
-        SplatDecalProjection.onGetRewards += onReward;
-        try
-        {
-            decal.OverlapSubPoint(decal.transform.GetChild(3).position);
-        }
-        finally
-        {
-            SplatDecalProjection.onGetRewards -= onReward;
-        }
-        Assert.Same(decal, got);
-        Assert.Equal("1001", got.template.key);
+        // Rifle shots at its centre paint the check points within 1.5 of it (a rifle splat 0.15 times 10).
+        int coin = GameManager.coin;
+        Input.SetMouseButton(0, true);
+        TestGame.Seconds(1f);
+        Input.SetMouseButton(0, false);
+        TestGame.Frames(1);
+        Assert.Equal(25 - 13, decal.transform.childCount);
+        Assert.Equal(coin + 13 * (int)(10 * GameManager.commonAttributeSet_game_gold_factor), GameManager.coin);
+        Assert.Same(TokenBox.instance.cccoinIconTransform, UnityEngine.Object.FindObjectOfType<ParticleSystemTarget>().Target);
+
+        coin = GameManager.coin;
+        Input.SetMouseButton(0, true);
+        TestGame.Seconds(1f);
+        Input.SetMouseButton(0, false);
+        Assert.Equal(coin, GameManager.coin);
     }
 
     [Fact]

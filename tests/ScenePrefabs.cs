@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BehaviorWorkflow;
 using RootMotion.FinalIK;
 using UnityEngine;
 using UnityEngine.AI;
@@ -9,11 +10,11 @@ using Xunit;
 /// <summary>
 /// Test input for the level-scene tests: the prefab layouts the scene scripts look up (engine
 /// content), put at their Resources paths, and a booted empty scene with a camera and a floor.
-/// Layers: 0 ground and props, 8 monsters, 11 the player and the follower.
+/// Layers: 0 ground and props, 8 monsters, 9 the player and the follower.
 /// </summary>
 public static class ScenePrefabs
 {
-    public const int MonsterLayer = 8, PlayerLayer = 11;
+    public const int MonsterLayer = 8, PlayerLayer = 9;
 
     static TextWriter sOut;
     static StringWriter sLog;
@@ -33,10 +34,14 @@ public static class ScenePrefabs
         Assert.Equal(levelIndex, LevelManager.instance.levelIndex);
         SplatManager.instance.splats.Clear();
         Put();
-        var camera = Node("Main Camera", null, new Vector3(0, 0.5f, -10)).AddComponent<Camera>();
+        Node("Main Camera", null, new Vector3(0, 0.5f, -10)).AddComponent<Camera>();
+        // The canvas's camera is orthographic: a canvas unit is a screen pixel.
+        var uiCamera = Node("UI Camera", null, new Vector3(0, 0.5f, -10)).AddComponent<Camera>();
+        uiCamera.orthographic = true;
+        uiCamera.orthographicSize = 9.6f;
         var canvas = Node("Canvas", null, new Vector3(0, 0.5f, -5)).AddComponent<Canvas>();
         canvas.transform.localScale = Vector3.one * 0.01f;
-        canvas.worldCamera = camera;
+        canvas.worldCamera = uiCamera;
         Box("floor", null, new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
         new GameObject("GameScene").AddComponent<GameScene>().enabled = false;
     }
@@ -49,6 +54,39 @@ public static class ScenePrefabs
         string log = sLog.ToString();
         sLog = null;
         Assert.DoesNotContain("Error:", log);
+    }
+
+    /// <summary>A KeyPoint with the child nodes build adds; they wake together, as a loaded scene.</summary>
+    public static KeyPoint Workflow(Action<Transform> build, string name = "KeyPoint")
+    {
+        var root = Node(name, null);
+        root.SetActive(false);
+        var keyPoint = root.AddComponent<KeyPoint>();
+        build(root.transform);
+        root.SetActive(true);
+        return keyPoint;
+    }
+
+    public static T Add<T>(Transform parent, Action<T> set = null, Vector3 position = default(Vector3)) where T : Component
+    {
+        var node = Node(typeof(T).Name, parent, position).AddComponent<T>();
+        set?.Invoke(node);
+        return node;
+    }
+
+    public static Wait AddWait(Transform parent, float seconds, Dependency preDependency = null)
+    {
+        return Add<Wait>(parent, w => { w.waitingSeconds = seconds; w.preDependency = preDependency; });
+    }
+
+    /// <summary>Turns on the scene's level controller (the scene helper leaves it off), the weapon in hand.</summary>
+    public static GameScene StartLevel(string weaponKey = "1001")
+    {
+        GameManager.playingPrimaryWeapon = ShopManagerPrimaryWeapon.Instance.keyValues[weaponKey];
+        var scene = GameObject.Find("GameScene").GetComponent<GameScene>();
+        scene.enabled = true;
+        TestGame.Frames(1);
+        return scene;
     }
 
     public static void Near(Vector3 expected, Vector3 actual)

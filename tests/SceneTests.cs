@@ -26,28 +26,66 @@ public class SceneTests : IDisposable
         return follower;
     }
 
+    /// <summary>A level through GameScene with the weapon in hand, a mopper 8 units ahead of the player and the
+    /// camera above and behind, looking past the player at it.</summary>
+    static Monster Level(string weaponKey)
+    {
+        Scene();
+        Workflow(t => AddWait(t, 100f));
+        var mopper = Monster("1002", new Vector3(0, 0, 8), false);
+        Camera.main.transform.position = new Vector3(0, 3, -6);
+        Camera.main.transform.LookAt(mopper.center);
+        StartLevel(weaponKey);
+        return mopper;
+    }
+
+    static void HoldMouse(float seconds)
+    {
+        Input.SetMouseButton(0, true);
+        TestGame.Seconds(seconds);
+        Input.SetMouseButton(0, false);
+        TestGame.Seconds(1f);
+    }
+
     [Fact]
     public void FollowerFiresAtItsRateOnceAimedAndItsBulletsHitEntities()
     {
-        Scene();
-        var follower = Armed("1001", out var rifle);
-        int atk = (int)rifle.attributeSet[AttributeType.atk].value;
-        float hz = rifle.attributeSet[AttributeType.atk_hz].value;
-        var mopper = Monster("1002", new Vector3(0, 0, 8), false);
+        var mopper = Level("1001");
+        var follower = Follower.active;
+        var rifle = GameManager.playingPrimaryWeapon.playingAttributeSet;
+        int atk = (int)rifle[AttributeType.atk].value;
+        float hz = rifle[AttributeType.atk_hz].value;
         var intervals = new List<float>();
-        follower.onAttack = intervals.Add;
+        var sightAttack = follower.onAttack;
+        follower.onAttack = interval => { intervals.Add(interval); sightAttack(interval); };
 
-        follower.targetPoint = mopper.center;
-        follower.StartAttack();
-        TestGame.Seconds(1f);
-        follower.StopAttack();
-        TestGame.Seconds(1f);
-
-        Assert.Equal(mopper.center, follower.aimIK.solver.IKPosition);
+        HoldMouse(1f);
+        Assert.Same(Player.active.transform, follower.targetFollowing.target);
+        Near(mopper.center, follower.aimIK.solver.IKPosition);
         Assert.Equal(1 / hz, intervals[0], 4);
         // The first volley waits for the aim weight to reach 1 (0.125 s).
         Assert.InRange(intervals.Count, (int)(hz * 0.875f), (int)hz + 1);
         Assert.Equal(60 - intervals.Count * atk, mopper.hp);
+
+        // Far away, but inside the crosshair (51 px from its centre, 60 px to its edge).
+        UnityEngine.Object.DestroyImmediate(mopper.gameObject);
+        var far = Monster("1002", new Vector3(0.8f, 0, 20), false);
+        Camera.main.transform.LookAt(new Vector3(0, 0.5f, 20));
+        Input.SetMouseButton(0, true);
+        TestGame.Frames(2);
+        Input.SetMouseButton(0, false);
+        Near(far.center, follower.targetPoint);
+    }
+
+    [Fact]
+    public void WaterGunAndScatterHitWhatTheSightCoversInALevel()
+    {
+        foreach (var weapon in new[] { "1003", "1004" })
+        {
+            var mopper = Level(weapon);
+            HoldMouse(1f);
+            Assert.True(mopper.hp < 60, weapon);
+        }
     }
 
     [Fact]
@@ -91,7 +129,7 @@ public class SceneTests : IDisposable
     {
         Scene();
         var follower = Armed("1001", out _);
-        follower.transform.rotation = Quaternion.Euler(10, 0, 0);
+        follower.targetPoint = new Vector3(0, 0, 6);
         follower.StartAttack();
         TestGame.Seconds(1f);
 
@@ -108,8 +146,10 @@ public class SceneTests : IDisposable
         var mopper = Monster("1002", new Vector3(0, 0, 3), false);
         int volleys = 0;
         follower.onAttack = interval => volleys++;
+        follower.targetPoint = mopper.center;
 
         follower.StartAttack();
+        Assert.True(follower.GetComponentsInChildren<ParticleSystem>().Single(p => p.name == "muzzle_water_gun(Clone)").isPlaying);
         TestGame.Seconds(0.5f);
         follower.StopAttack();
         int hp = mopper.hp;

@@ -1,6 +1,6 @@
 // Stand-in for the maker's app base class YHApplicationImp (ad, in-app purchase, analytics, remote config, local
 // notification and login SDKs): plain. Nothing is fetched, shown or bought; it holds the state and keeps what the
-// game sent, and a test may set the outcomes (the public fields, SetRemote, RestoreIap).
+// game sent, and a test may set the outcomes (the public fields, SetRemote, ClickAd, RestoreIap).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -115,6 +115,12 @@ public class YHApplicationImp : MonoBehaviour
     public void SetKeyValue2NativeCode(string key, string value)
     {
         nativeValues[key] = value;
+    }
+
+    // A click on the ad being shown, as the ad SDK reports it.
+    public void ClickAd()
+    {
+        onADWasClicked?.Invoke();
     }
 
     public void RestoreIap(string productId, string receipt)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop (UnityEngine; stand-in-only API): a host or test advances one frame with
-// Step. Order: Time, pending Start()s, ITicked.Tick, Update(), tweens, LateUpdate(), due invokes, deferred
-// destroys. Messages are found by name at any visibility; an exception in one is logged and the frame goes on.
+// Step. Order: Time, pending Start()s, ITicked.Tick, Update(), tweens, LateUpdate(), ILateTicked.LateTick, due
+// invokes, deferred destroys. Messages are found by name at any visibility; an exception in one is logged and the frame goes on.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -11,6 +11,12 @@ namespace UnityEngine
     internal interface ITicked
     {
         void Tick(float deltaTime);
+    }
+
+    // A component ticked each frame after every LateUpdate while it is active (and enabled): IK solves last.
+    internal interface ILateTicked
+    {
+        void LateTick();
     }
 
     public static class EngineLoop
@@ -48,6 +54,10 @@ namespace UnityEngine
             Send("Update");
             onTweens?.Invoke(deltaTime);
             Send("LateUpdate");
+            foreach (Component c in Components())
+            {
+                if (c is ILateTicked t && Runs(c)) t.LateTick();
+            }
             RunInvokes();
             RunDestroys();
         }
@@ -134,6 +144,11 @@ namespace UnityEngine
 
         internal static void Awake(Component c)
         {
+            if (c is ParticleSystem ps && !ps.mAwoken)
+            {
+                ps.mAwoken = true;
+                if (ps.playOnAwake) ps.Play();
+            }
             if (!(c is MonoBehaviour) || c.mAwoken) return;
             c.mAwoken = true;
             Send(c, "Awake");

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Time, Application, Debug, Input, Random and inspector attributes (UnityEngine). Time
-// advances only through EngineLoop.Step; Debug writes one line to standard output; the mouse button state is
-// the one a host or test sets (stand-in-only Input.SetMouseButton).
+// advances only through EngineLoop.Step; Debug writes one line to standard output; the mouse button state and
+// position are the ones a host or test sets (stand-in-only Input.SetMouseButton, a settable mousePosition).
 using System;
 using System.Collections.Generic;
 
@@ -40,6 +40,7 @@ namespace UnityEngine
         static readonly HashSet<int> sPressed = new HashSet<int>();
 
         public static bool multiTouchEnabled { get; set; } = true;
+        public static Vector3 mousePosition { get; set; }
 
         public static bool GetMouseButton(int button) { return sPressed.Contains(button); }
 
@@ -50,10 +51,10 @@ namespace UnityEngine
         }
     }
 
-    // A fixed seed, so runs repeat.
+    // Seeded anew at each launch, as Unity does.
     public static class Random
     {
-        static readonly System.Random sRandom = new System.Random(0);
+        static readonly System.Random sRandom = new System.Random();
 
         // Both ends included.
         public static float Range(float minInclusive, float maxInclusive)

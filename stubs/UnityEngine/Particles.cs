@@ -1,5 +1,6 @@
-// Stand-in for Unity's ParticleSystem (UnityEngine): no particles are emitted. It plays between Play and Stop;
-// its module structs hold the system, so writes through a copy reach it as in Unity.
+// Stand-in for Unity's ParticleSystem (UnityEngine): no particles are emitted. It plays between Play and Stop, and
+// from its first awake on when playOnAwake (the default); its module structs hold the system, so writes through a
+// copy reach it as in Unity.
 namespace UnityEngine
 {
     public enum ParticleSystemShapeType
@@ -15,6 +16,7 @@ namespace UnityEngine
         MeshRenderer mMeshRenderer;
         SkinnedMeshRenderer mSkinnedMeshRenderer;
 
+        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
         public MainModule main { get { return new MainModule(this); } }
         public ShapeModule shape { get { return new ShapeModule(this); } }

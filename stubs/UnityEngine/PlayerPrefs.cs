@@ -29,9 +29,11 @@ namespace UnityEngine
             {
                 if (sValues != null) return sValues;
                 sValues = new Dictionary<string, object>();
-                if (File.Exists(FilePath))
+                // An empty file holds no saves.
+                string text = File.Exists(FilePath) ? File.ReadAllText(FilePath) : "";
+                if (text.Trim() != "")
                 {
-                    var saved = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath));
+                    var saved = JsonSerializer.Deserialize<Dictionary<string, string>>(text);
                     foreach (var entry in saved)
                     {
                         string v = entry.Value.Substring(2);
