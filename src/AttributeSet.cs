@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Logger = ALVOFEN.DebugLogger;
 
@@ -121,11 +122,11 @@ public class AttributeSet
         attributeSlots.Clear();
         // The values are matched to templates by position: the i-th template takes the i-th value.
         // Too few values throws, and extra values are ignored. For example, "10,0.5" with two
-        // templates gives 10 and 0.5. float.Parse follows the current culture.
+        // templates gives 10 and 0.5. Values are read with '.' as the decimal point, whatever the culture.
         var values = valueStr.Split(',');
         for (int i = 0, imax = attributeUnitTemplates.Count; i < imax; i++)
         {
-            attributeSlots.Add(attributeUnitTemplates[i].type, new AttributeSlot(new AttributeUnit(attributeUnitTemplates[i], float.Parse(values[i]))));
+            attributeSlots.Add(attributeUnitTemplates[i].type, new AttributeSlot(new AttributeUnit(attributeUnitTemplates[i], float.Parse(values[i], CultureInfo.InvariantCulture))));
         }
         AttributeNotifier.instance.UnregistAttributeSet(this);
         AttributeNotifier.instance.RegistAttributeSet(this);

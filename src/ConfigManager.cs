@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -21,13 +20,6 @@ public static class ConfigManager
             return;
         }
         sInitialized = true;
-
-        // Cells are read with the current culture, so numbers need '.' as the decimal separator.
-        if (CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator != ".")
-        {
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        }
 
         Load("AttributeUnit", AttributeUnitTemplate.SetSerializeCsv);
         Load("Constant", ConstantTemplate.SetSerializeCsv);

@@ -193,11 +193,17 @@ public class Follower : Character {
 
         if (template.type == PrimaryWeaponType.water_gun) {
             // The water column and its muzzle effect are created once and reused by replaying on
-            // later attacks.
+            // later attacks; the column takes the attributes of the last Equip, and the effect is
+            // made again when a weapon change took it away with the old muzzle.
             if (!mWaterColumn) {
                 mWaterColumn = WaterColumn.CreateForGun(mMainColor, attributeSet[AttributeType.atk_hz].value, (int)attributeSet[AttributeType.atk].value, template.bulletHitFloorEffect);
                 mWaterMuzzleEffect = GameManager.PlayITOEffect(template.muzzleEffect, mMainColor, mRightWeaponMuzzle, -1F).GetComponent<ParticleSystem>();
             } else {
+                mWaterColumn.atkHz = attributeSet[AttributeType.atk_hz].value;
+                mWaterColumn.atk = (int)attributeSet[AttributeType.atk].value;
+                if (!mWaterMuzzleEffect) {
+                    mWaterMuzzleEffect = GameManager.PlayITOEffect(template.muzzleEffect, mMainColor, mRightWeaponMuzzle, -1F).GetComponent<ParticleSystem>();
+                }
                 mWaterMuzzleEffect.Play();
             }
 

@@ -240,10 +240,8 @@ public static class GameManager
             maxTimes = GameApplication.Instance.GetRemoteInt(name + "_maxTimes", maxTimes);
             cdSeconds = GameApplication.Instance.GetRemoteInt(name + "_cdSeconds", cdSeconds);
             openLevel = GameApplication.Instance.GetRemoteInt(name + "_openLevel", openLevel);
-            // Writing maxTimes on every construction refills today's remaining count, so each call
-            // to InitAdsControlInformation, including the one after remote parameters arrive,
-            // resets that day's quota for every tag.
-            dayRemainTimes = maxTimes;
+            // Today's remaining count is not written here, so a rebuild at start-up or after
+            // remote parameters arrive keeps what today's ads have used.
         }
     }
     static Dictionary<eAdsTag, AdsControlInformation> AdsCIs = new Dictionary<eAdsTag, AdsControlInformation>();
@@ -1119,8 +1117,7 @@ public static class GameManager
         TalentManager.instance.Init();
         
         InitAdsControlInformation();
-        // Ad settings are built again once remote parameters arrive; that rebuild also refills
-        // today's ad counts.
+        // Ad settings are built again once remote parameters arrive; today's ad counts are kept.
         GameApplication.Instance.onGetRemoteParamsCompleted += delegate ()
         {
             InitAdsControlInformation();

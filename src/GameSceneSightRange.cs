@@ -363,6 +363,8 @@ public class GameSceneSightRange : MonoBehaviour
         {
             mTemplate = value;
             ccGameSceneSightRange_RectTransform.sizeDelta = new Vector2(mTemplate.sightWidth, mTemplate.sightHeight);
+            // The water gun hides the left sight; every other type shows it again.
+            ccleftSight.SetActive(true);
             switch (mTemplate.type)
             {
                 case PrimaryWeaponType.gatlin:

@@ -14,6 +14,12 @@ public class InteractiveBatteryWaterColumn : InteractiveBattery
 		// Duration -1 keeps the effect alive; it is stopped here and toggled with firing.
 		mMuzzleEffect = GameManager.PlayITOEffect(muzzleEffect, mainColor, muzzle, -1f).GetComponent<ParticleSystem>();
 		mMuzzleEffect.Stop();
+		// An enemy rider starts firing inside base.Init, before the effect exists; that burst
+		// starts the effect and sound now.
+		if (isShooting)
+		{
+			Shoot(Vector2.zero);
+		}
 	}
 
 	protected override Vector3 GetAttackTargetPosition()
@@ -48,7 +54,7 @@ public class InteractiveBatteryWaterColumn : InteractiveBattery
 		base.Shoot(offset);
 		// The muzzle effect state doubles as the "already firing" flag, so the looping sound
 		// starts only once per burst.
-		if (!mMuzzleEffect.isPlaying)
+		if (mMuzzleEffect && !mMuzzleEffect.isPlaying)
 		{
 			mMuzzleEffect.Play();
 			if (fireSoundKey != "")

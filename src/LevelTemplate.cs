@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -68,8 +69,8 @@ public class LevelTemplate
                 // An unknown or blank name falls back to None.
                 template.levelType = LevelType.None;
             }
-            float.TryParse(datas[2], out template.monsterHPfactor);
-            float.TryParse(datas[3], out template.obstacleHPfactor);
+            float.TryParse(datas[2], NumberStyles.Float, CultureInfo.InvariantCulture, out template.monsterHPfactor);
+            float.TryParse(datas[3], NumberStyles.Float, CultureInfo.InvariantCulture, out template.obstacleHPfactor);
             try
             {
                 template.recommendType = (RecommendType)Enum.Parse(typeof(RecommendType), datas[4]);

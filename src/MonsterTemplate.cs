@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -70,8 +71,8 @@ public class MonsterTemplate
             template.prefabPath = datas[1];
             template.split = datas[2];
             // A number that fails to parse is left at zero or false rather than rejected.
-            float.TryParse(datas[3], out template.splitRadius);
-            float.TryParse(datas[4], out template.scale);
+            float.TryParse(datas[3], NumberStyles.Float, CultureInfo.InvariantCulture, out template.splitRadius);
+            float.TryParse(datas[4], NumberStyles.Float, CultureInfo.InvariantCulture, out template.scale);
             bool.TryParse(datas[5], out template.flash);
             try
             {
@@ -85,8 +86,8 @@ public class MonsterTemplate
             template.strongStates = datas[7];
             int.TryParse(datas[8], out template.hp);
             int.TryParse(datas[9], out template.ATK);
-            float.TryParse(datas[10], out template.attackInterval);
-            float.TryParse(datas[11], out template.attackRadius);
+            float.TryParse(datas[10], NumberStyles.Float, CultureInfo.InvariantCulture, out template.attackInterval);
+            float.TryParse(datas[11], NumberStyles.Float, CultureInfo.InvariantCulture, out template.attackRadius);
 
             // Add throws on a duplicate key, which stops the load partway.
             msData.Add(template.key, template);

@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -197,8 +198,8 @@ public class PrimaryWeaponTemplate
             template.bulletBombEffect = datas[22];
             template.bulletHitFloorEffect = datas[23];
             // Unparseable speeds become 0.
-            float.TryParse(datas[24], out template.minBulletSpeed);
-            float.TryParse(datas[25], out template.maxBulletSpeed);
+            float.TryParse(datas[24], NumberStyles.Float, CultureInfo.InvariantCulture, out template.minBulletSpeed);
+            float.TryParse(datas[25], NumberStyles.Float, CultureInfo.InvariantCulture, out template.maxBulletSpeed);
             int.TryParse(datas[26], out template.sightWidth);
             int.TryParse(datas[27], out template.sightHeight);
             string[] str28 = datas[28].Split(new char[] { ',' });

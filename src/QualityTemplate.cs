@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -70,7 +71,7 @@ public class QualityTemplate
             // The color needs four comma-separated floats in RGBA order, for example "1,0.5,0,1".
             // Unlike the other columns, float.Parse throws on bad or missing parts, and fewer than
             // four parts throws as well.
-            template.color = new Color(float.Parse(str4[0]), float.Parse(str4[1]), float.Parse(str4[2]), float.Parse(str4[3]));
+            template.color = new Color(float.Parse(str4[0], CultureInfo.InvariantCulture), float.Parse(str4[1], CultureInfo.InvariantCulture), float.Parse(str4[2], CultureInfo.InvariantCulture), float.Parse(str4[3], CultureInfo.InvariantCulture));
             int.TryParse(datas[5], out template.level);
 
             // A duplicate key throws.

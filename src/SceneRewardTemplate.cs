@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -63,7 +64,7 @@ public class SceneRewardTemplate
             }
             template.modal = datas[2];
             // A bad duration parses to 0.
-            float.TryParse(datas[3], out template.modalDuration);
+            float.TryParse(datas[3], NumberStyles.Float, CultureInfo.InvariantCulture, out template.modalDuration);
             template.appearEffect = datas[4];
             template.effect = datas[5];
             template.soundKey = datas[6];

@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -84,7 +85,7 @@ public class SecondaryWeaponTemplate
             string[] str3 = datas[3].Split(new char[] { ',' });
             // The follow position needs three comma-separated floats, for example "0,1.5,-2".
             // float.Parse throws on a bad or missing part, aborting the load.
-            template.followPosition = new Vector3(float.Parse(str3[0]), float.Parse(str3[1]), float.Parse(str3[2]));
+            template.followPosition = new Vector3(float.Parse(str3[0], CultureInfo.InvariantCulture), float.Parse(str3[1], CultureInfo.InvariantCulture), float.Parse(str3[2], CultureInfo.InvariantCulture));
             try
             {
                 // An unknown type name falls back to None.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Logger = ALVOFEN.DebugLogger;
 
@@ -53,11 +54,11 @@ public partial class SkillTemplate
             }
             sk.prefabPath = infoReader[2];
             sk.previewPath = infoReader[3];
-            // When TryParse fails, the out field is set to 0. TryParse follows the current
-            // culture, so a comma decimal separator can change how the text is read.
-            float.TryParse(infoReader[4], out sk.minSpeed);
-            float.TryParse(infoReader[5], out sk.maxSpeed);
-            float.TryParse(infoReader[6], out sk.angularSpeed);
+            // When TryParse fails, the out field is set to 0. Values are read with '.' as the
+            // decimal point, whatever the culture.
+            float.TryParse(infoReader[4], NumberStyles.Float, CultureInfo.InvariantCulture, out sk.minSpeed);
+            float.TryParse(infoReader[5], NumberStyles.Float, CultureInfo.InvariantCulture, out sk.maxSpeed);
+            float.TryParse(infoReader[6], NumberStyles.Float, CultureInfo.InvariantCulture, out sk.angularSpeed);
             sk.flyEffect = infoReader[7];
             sk.bombEffect = infoReader[8];
             sk.soundKey = infoReader[9];
@@ -217,8 +218,8 @@ public partial class SoundTemplate
             so.key = infoReader[0];
             so.ClipPath = infoReader[1];
             // Delay and volume become 0 if they do not parse.
-            float.TryParse(infoReader[2], out so.Delay);
-            float.TryParse(infoReader[3], out so.volume);
+            float.TryParse(infoReader[2], NumberStyles.Float, CultureInfo.InvariantCulture, out so.Delay);
+            float.TryParse(infoReader[3], NumberStyles.Float, CultureInfo.InvariantCulture, out so.volume);
             // bool.TryParse accepts only "True" or "False" in any case; anything else, such as
             // "1", gives false.
             bool.TryParse(infoReader[4], out so.IsLoop);
@@ -392,7 +393,7 @@ public partial class TalentLevelTemplate
             TalentLevelTemplate tal = new TalentLevelTemplate();
 
             tal.key = infoReader[0];
-            float.TryParse(infoReader[1], out tal.attributeValue);
+            float.TryParse(infoReader[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tal.attributeValue);
             msData.Add(tal.key, tal);
         }
     }
@@ -663,8 +664,8 @@ public partial class VibrationTemplate
             VibrationTemplate vib = new VibrationTemplate();
 
             vib.key = infoReader[0];
-            float.TryParse(infoReader[1], out vib.duration);
-            float.TryParse(infoReader[2], out vib.strength);
+            float.TryParse(infoReader[1], NumberStyles.Float, CultureInfo.InvariantCulture, out vib.duration);
+            float.TryParse(infoReader[2], NumberStyles.Float, CultureInfo.InvariantCulture, out vib.strength);
             int.TryParse(infoReader[3], out vib.vibrato);
             msData.Add(vib.key, vib);
         }
@@ -834,10 +835,10 @@ public partial class WeaponPropertyTemplate
             // for example "1,0.5,0,1". Fewer values, or text that is not a number, throws.
             var colorArr = infoReader[2].Split(',');
             wea.color = new Color(
-                float.Parse(colorArr[0]),
-                float.Parse(colorArr[1]),
-                float.Parse(colorArr[2]),
-                float.Parse(colorArr[3])
+                float.Parse(colorArr[0], CultureInfo.InvariantCulture),
+                float.Parse(colorArr[1], CultureInfo.InvariantCulture),
+                float.Parse(colorArr[2], CultureInfo.InvariantCulture),
+                float.Parse(colorArr[3], CultureInfo.InvariantCulture)
                 );
             var descriptionStrs = infoReader[3].Split(',');
             for (int j = 0; j < descriptionStrs.Length; j++)

@@ -378,6 +378,7 @@ public class WaterColumn : MonoBehaviour
             {
                 mRefPoints[iPos] = origin;
                 mRefForwards[iPos] = forward;
+                mRefGravitys[iPos] = 0;
             }
 
             mIsShooting = true;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -80,6 +81,42 @@ public class ConfigTests
         Assert.Equal(MonsterType.bomber, MonsterTemplate.Tem("1001").type);
     }
 
+    // Rule: '.' is the decimal point of every cell, also on a device whose culture writes ','
+    // for it and '.' between thousands.
+    [Fact]
+    public void DecimalCellsReadTheSameUnderACommaDecimalCulture()
+    {
+        TestGame.Boot();
+        var culture = CultureInfo.CurrentCulture;
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            WithTable(SecondaryWeaponTemplate.SetSerializeCsv, "SecondaryWeapon", Shipped("SecondaryWeapon"),
+                () => Assert.Equal(new Vector3(0, 1.5f, -1), SecondaryWeaponTemplate.Tem("2001").followPosition));
+            WithTable(SkillTemplate.SetSerializeCsv, "Skill", Shipped("Skill").Replace("%^%10%^%15%^%", "%^%10.5%^%15%^%"),
+                () => Assert.Equal(10.5f, SkillTemplate.Tem("3001").minSpeed));
+            WithTable(WeaponPropertyTemplate.SetSerializeCsv, "WeaponProperty", Shipped("WeaponProperty"),
+                () => Assert.Equal(new Color(1f, 0.5f, 0f, 1f), WeaponPropertyTemplate.Tem("1").color));
+
+            var set = new AttributeSet();
+            set.InitSlots(GameManager.config.commonAttributeSetList, "100,10,5,1.5");
+            Assert.Equal(1.5f, set[AttributeType.game_gold_factor].value);
+            set.Release();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    static string Shipped(string table)
+    {
+        return Resources.Load<TextAsset>("Config/" + table).text;
+    }
+
     [Fact]
     public void LisMatchesWholeKeyPartsAndTemJoinsParts()
     {
@@ -134,7 +171,7 @@ public class ConfigTests
         }
         finally
         {
-            setSerializeCsv(Resources.Load<TextAsset>("Config/" + table).text);
+            setSerializeCsv(Shipped(table));
         }
     }
 }

@@ -556,7 +556,7 @@ public class LevelTests : IDisposable
         Assert.Null(player.transform.parent);
         Assert.True(player.ai);
         Assert.False(gun.gameObject.activeSelf);
-        Assert.Same(gun.transform, rig.target);
+        Assert.Same(player.transform, rig.target);
         Assert.Equal(4f, rig.smoothness);
         TestGame.Seconds(0.3f);
         // The landing paints two splats 0.2 s after the step ends.

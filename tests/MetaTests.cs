@@ -18,7 +18,7 @@ public class MetaTests : IDisposable
     static GameApplication Fresh()
     {
         var app = TestGame.Boot();
-        // The remote parameters arrive on the first frame and refill today's ad quotas.
+        // The remote parameters arrive on the first frame.
         TestGame.Frames(1);
         ForgetCaches();
         return app;
@@ -132,22 +132,26 @@ public class MetaTests : IDisposable
         TestGame.Frames(1, 61f);
         play(); // today's quota is used up
         Assert.Equal(0, PlayerPrefs.GetInt(today));
+        GameManager.InitAdsControlInformation(); // as at a restart or when remote parameters arrive
+        TestGame.Frames(1, 61f);
+        play();
+        Assert.Equal(0, PlayerPrefs.GetInt(today));
 
         string open = ABTestManager.abtValue + "_" + tag + "_open";
         app.SetRemote(open, false);
         try
         {
-            GameManager.InitAdsControlInformation(); // as when remote parameters arrive; refills today's quota
-            int refilled = PlayerPrefs.GetInt(today);
+            GameManager.InitAdsControlInformation();
+            PlayerPrefs.SetInt(today, 1);
             play();
-            Assert.Equal(refilled, PlayerPrefs.GetInt(today));
+            Assert.Equal(1, PlayerPrefs.GetInt(today));
         }
         finally
         {
             app.SetRemote(open, true);
             GameManager.InitAdsControlInformation();
         }
-        Assert.Equal(7, callbacks);
+        Assert.Equal(8, callbacks);
     }
 
     // Job 8

@@ -53,6 +53,12 @@ public class PropSceneTests : IDisposable
         turret.StopShoot();
         Assert.False(muzzleEffect.isPlaying);
         Assert.False(UnityEngine.Object.FindObjectOfType<WaterColumn>().GetComponent<SkinnedMeshRenderer>().enabled);
+
+        // An enemy rider fires from the start, with its muzzle effect.
+        var manned = Battery<InteractiveBatteryWaterColumn>(new Vector3(3, 0, 0));
+        manned.Init(true);
+        Assert.True(manned.isShooting);
+        Assert.True(manned.muzzle.GetComponentInChildren<ParticleSystem>().isPlaying);
     }
 
     [Fact]

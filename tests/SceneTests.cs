@@ -159,6 +159,18 @@ public class SceneTests : IDisposable
         Assert.InRange(hp, 1, 60 - atk);
         Assert.Equal(0, (60 - hp) % atk);
         Assert.Equal(hp, mopper.hp);
+
+        // A later Equip's attributes reach the column, and a weapon change and back makes the
+        // muzzle effect again on the new muzzle.
+        follower.Equip(PrimaryWeaponTemplate.Tem("1001"), ShopManagerPrimaryWeapon.Instance.keyValues["1001"].attributeSet);
+        follower.Equip(PrimaryWeaponTemplate.Tem("1003"), water.maxAttributeSet);
+        TestGame.Frames(1);
+        follower.StartAttack();
+        Assert.True(follower.GetComponentsInChildren<ParticleSystem>().Single(p => p.name == "muzzle_water_gun(Clone)").isPlaying);
+        TestGame.Seconds(0.35f);
+        follower.StopAttack();
+        Assert.InRange(hp - mopper.hp, 1, hp - 1);
+        Assert.Equal(0, (hp - mopper.hp) % (int)water.maxAttributeSet[AttributeType.atk].value);
     }
 
     [Fact]
@@ -196,6 +208,9 @@ public class SceneTests : IDisposable
         sight.template = PrimaryWeaponTemplate.Tem("1003");
         TestGame.Frames(1);
         Near(new Vector3(0, 0.5f, 4.5f), right);
+        Assert.False(sight.ccleftSight.activeSelf);
+        sight.template = PrimaryWeaponTemplate.Tem("1001");
+        Assert.True(sight.ccleftSight.activeSelf);
 
         sight.Stop();
         pellets = null;

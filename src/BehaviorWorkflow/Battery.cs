@@ -172,8 +172,8 @@ namespace BehaviorWorkflow
 
             //恢复相机设置
             mTargetFollowing.SetSmoothness(mLastCameraSmoothness);
-            // Camera returns to the turret transform, not to the player.
-            mTargetFollowing.target = target.transform;
+            // Camera returns to the player, since the turret is put away below.
+            mTargetFollowing.target = Player.active.transform;
 
             //收起炮台
             GameManager.PlayITOEffect("battery_out", null, 2f).position = Player.active.transform.position;

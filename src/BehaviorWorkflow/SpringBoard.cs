@@ -58,6 +58,11 @@ namespace BehaviorWorkflow
         protected override bool OnUpdate(float deltaTime)
         {
             Player tplayer = Player.active;
+            // Waits while no player is active, as OnEnter allows.
+            if(!tplayer)
+            {
+                return false;
+            }
             Transform ttransform = tplayer.transform;
 
             switch (mState)
