@@ -122,7 +122,8 @@ public class AttributeSet
         attributeSlots.Clear();
         // The values are matched to templates by position: the i-th template takes the i-th value.
         // Too few values throws, and extra values are ignored. For example, "10,0.5" with two
-        // templates gives 10 and 0.5. Values are read with '.' as the decimal point, whatever the culture.
+        // templates gives 10 and 0.5. Values are read with '.' as the decimal point, whatever the
+        // culture.
         var values = valueStr.Split(',');
         for (int i = 0, imax = attributeUnitTemplates.Count; i < imax; i++)
         {

@@ -31,7 +31,8 @@ namespace BehaviorWorkflow
 
         protected override void OnEnter()
         {
-            // An empty key makes this a no-op, except for stopping background music, which ignores the key.
+            // An empty key makes this a no-op, except for stopping background music, which ignores
+            // the key.
             if (string.IsNullOrEmpty(soundKey) && !(playMode == PlayMode.stop && soundType == SoundType.background))
             {
                 return;
