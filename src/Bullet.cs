@@ -79,12 +79,12 @@ public class Bullet : MonoBehaviour
         if (attacker)
         {
             // Toggles bits rather than clearing them, so calling Init twice would turn the
-            // attacker's and layer 10 back on.
+            // attacker's and the bomb layer back on.
             mHitLayerMask ^= 1 << attacker.gameObject.layer;
         }
 
-        // Layer 10 is always excluded from hits in addition to the attacker's own layer.
-        mHitLayerMask ^= 1 << 10;
+        // The bomb layer is always excluded from hits in addition to the attacker's own layer.
+        mHitLayerMask ^= GameManager.LayerMask_Bomb;
         // Brightens the tint by 1.5; this creates a per-instance material copy.
         GetComponent<MeshRenderer>().material.color = color * 1.5f;
     }

@@ -464,10 +464,10 @@ public class GameSceneSightRange : MonoBehaviour
         //计算射线
         var ray = mMainCamera.ScreenPointToRay(mCanvasWorldCamera.WorldToScreenPoint(transform.localToWorldMatrix.MultiplyPoint(sightLocalPos)));
         RaycastHit hit;
-        // The ray is capped at 30 units and skips physics layer 10; on a miss the point 30 units
+        // The ray is capped at 30 units and skips the bomb layer; on a miss the point 30 units
         // along the ray from the main camera is returned, so callers always get a point to shoot
         // at.
-        if (Physics.Raycast(ray, out hit, 30, ~(1 << 10)))
+        if (Physics.Raycast(ray, out hit, 30, ~GameManager.LayerMask_Bomb))
         {
             return hit.point;
         }

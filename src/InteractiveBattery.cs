@@ -76,9 +76,9 @@ public abstract class InteractiveBattery : InteractiveObject
 	protected abstract Vector3 GetAttackTargetPosition();
 
 	/// <summary>
-	/// Raycasts and aiming skip layers 9, 10 and 11.
+	/// Raycasts and aiming skip the player, bomb and splat decal check point layers.
 	/// </summary>
-	protected const int cRaycastLayerMask = ~(1 << 9 | 1 << 10 | 1 << 11);
+	protected const int cRaycastLayerMask = ~(GameManager.LayerMask_Player | GameManager.LayerMask_Bomb | GameManager.LayerMask_SplatDecalCheckPoint);
 	protected Transform mMainCameraTrans;
 	private GameObject mBatteryMonster;
 	private float mHorizontalAngles;

@@ -63,7 +63,7 @@ public class InteractiveBomb : InteractiveObject
 					Invoke("OnRebirth", rebirthInterval);
 
 					// 爆炸范围检测
-					var tColliders = Physics.OverlapSphere(nBombPosition, bombRadius, 1 | 1 << 8);
+					var tColliders = Physics.OverlapSphere(nBombPosition, bombRadius, GameManager.LayerMask_Default | GameManager.LayerMask_Monster);
 					var realBombATK = (int)(bombATK * LevelManager.instance.level.template.monsterHPfactor);
 					for (int i = 0, length = tColliders.Length; i < length; i++)
 					{

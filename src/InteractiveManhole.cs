@@ -33,8 +33,9 @@ public class InteractiveManhole : InteractiveObject
 
 	private void OnTickAttacking()
 	{
-		// Box of 1 × 4 × 1 centred on the trap, hitting layers 0 and 8 each interval.
-		var tColliders = Physics.OverlapBox(transform.position, new Vector3(0.5f, 2f, 0.5f), transform.rotation, 1 | 1 << 8);
+		// Box of 1 × 4 × 1 centred on the trap, hitting the default and monster layers each
+		// interval.
+		var tColliders = Physics.OverlapBox(transform.position, new Vector3(0.5f, 2f, 0.5f), transform.rotation, GameManager.LayerMask_Default | GameManager.LayerMask_Monster);
 		var realAtk = (int)(atk * LevelManager.instance.level.template.monsterHPfactor);
 		for (int i = 0, length = tColliders.Length; i < length; i++)
 		{

@@ -28,8 +28,8 @@ public class InteractiveSpray : InteractiveObject
 	protected override void Awake()
 	{
 		base.Awake();
-		// Puts the sprayer on layer 9, which the turret raycasts ignore.
-		gameObject.layer = 9;
+		// Puts the sprayer on the player layer, which the turret raycasts ignore.
+		gameObject.layer = GameManager.Layer_Player;
 		mMuzzles[0] = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "muzzle01").transform;
 		mMuzzles[1] = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "muzzle02").transform;
 		mMuzzles[2] = YHUtils.FindGameObjectByNameInAllChildren(gameObject, "muzzle03").transform;

@@ -49,10 +49,10 @@ public class Missile : MonoBehaviour
 
         mSelfTrans.position = origin;
         mSelfTrans.forward = forward;
-        // Excludes layers 9 and 10 from the contact raycast; Shoot should run once, as the toggles
-        // would otherwise undo themselves.
-        mLayerMask ^= 1 << 9;
-        mLayerMask ^= 1 << 10;
+        // Excludes the player and bomb layers from the contact raycast; Shoot should run once, as
+        // the toggles would otherwise undo themselves.
+        mLayerMask ^= GameManager.LayerMask_Player;
+        mLayerMask ^= GameManager.LayerMask_Bomb;
     }
 
     private void Bomb(Vector3 point, Vector3 normal)
@@ -71,9 +71,9 @@ public class Missile : MonoBehaviour
 
         // Paints by casting back onto the surface from one unit out along the normal.
         SplatManager.instance.DrawRay(new Ray(point + normal, -normal), color, damageRange * 0.15f, true, 2f, "Entities/Brush/splat01");
-        // The blast damages only colliders on the layers in mask 257 (layers 0 and 8), independent
-        // of the contact mask.
-        Collider[] enemys = Physics.OverlapSphere(point, damageRange, 257);
+        // The blast damages only colliders on the default and monster layers, independent of the
+        // contact mask.
+        Collider[] enemys = Physics.OverlapSphere(point, damageRange, GameManager.LayerMask_Default | GameManager.LayerMask_Monster);
 
         for (int iEnemy = 0, enemyCount = enemys.Length; iEnemy < enemyCount; ++iEnemy)
         {

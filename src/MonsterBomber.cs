@@ -92,7 +92,7 @@ public class MonsterBomber : Monster
             }
 
             //播放自爆范围内的所有怪物的自爆特效
-            var colliers = Physics.OverlapSphere(transform.position, template.attackRadius, 256);
+            var colliers = Physics.OverlapSphere(transform.position, template.attackRadius, GameManager.LayerMask_Monster);
             for (int i = 0, max = colliers.Length; i < max; i++)
             {
                 var entity = colliers[i].GetComponent<Entity>();

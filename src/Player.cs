@@ -152,8 +152,8 @@ public abstract class Player : Roamer {
 
     private void OnIdleUpdate(LiteFSMState obj) {
         var colliders = new Collider[16];
-        // Layer mask 256 is layer 8 only; at most 16 colliders are considered per frame.
-        var count = Physics.OverlapSphereNonAlloc(transform.position, pursueRange, colliders, 256);
+        // Only the monster layer is searched; at most 16 colliders are considered per frame.
+        var count = Physics.OverlapSphereNonAlloc(transform.position, pursueRange, colliders, GameManager.LayerMask_Monster);
         mAttackTarget = null;
         var last = float.MaxValue;
         var currentPos = transform.position;

@@ -43,9 +43,9 @@ public class PlayerMecha : Player {
     }
 
     protected override void OnFireEvents(string sss) {
-        // Hits every entity on layer 8 within damageRadius of the hammer point, except the mech
-        // itself.
-        var count = Physics.OverlapSphere(effectPoint.position, damageRadius, 256);
+        // Hits every entity on the monster layer within damageRadius of the hammer point, except
+        // the mech itself.
+        var count = Physics.OverlapSphere(effectPoint.position, damageRadius, GameManager.LayerMask_Monster);
         for (int i = 0, Count = count.Length; i < Count; i++) {
             var character = count[i].GetComponent<Entity>();
             if (character && character != this) { character.BeAttack(atk); }

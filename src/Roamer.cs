@@ -63,15 +63,15 @@ public abstract class Roamer : Character
         //倾斜
         if (enableDynamicTilt)
         {
-            // The tilt averages the ground normals under the body and half a unit ahead, on layer
-            // 0 only, falling back to up if nothing is within 2 units.
+            // The tilt averages the ground normals under the body and half a unit ahead, on the
+            // default layer only, falling back to up if nothing is within 2 units.
             var raycastHitResults = Vector3.up;
             RaycastHit hit;
-            if (Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out hit, 2, 1))
+            if (Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out hit, 2, GameManager.LayerMask_Default))
             {
                 raycastHitResults = hit.normal;
             }
-            if (Physics.Raycast(new Ray(transform.position + transform.forward * 0.5f + Vector3.up, Vector3.down), out hit, 2, 1))
+            if (Physics.Raycast(new Ray(transform.position + transform.forward * 0.5f + Vector3.up, Vector3.down), out hit, 2, GameManager.LayerMask_Default))
             {
                 raycastHitResults += hit.normal;
             }

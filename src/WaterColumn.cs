@@ -80,7 +80,7 @@ public class WaterColumn : MonoBehaviour
     //当前特效状态，这样能简化逻辑
     private int mBufferIndex;
     //攻击层级
-    private int mHitLayerMask = ~(1 << 9);
+    private int mHitLayerMask = ~GameManager.LayerMask_Player;
 
     /// <summary>
     /// Builds the tube mesh once: columnarSegments rings of sectionSegments vertices, each ring

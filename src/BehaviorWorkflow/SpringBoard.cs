@@ -125,8 +125,8 @@ namespace BehaviorWorkflow
                     //检测碰撞
                     RaycastHit rayHit;
                     // Ground is checked only while falling, along the frame's segment against
-                    // layer mask 1, so take-off cannot hit the board itself.
-                    if(jumpVelocity < 0f && Physics.Linecast(posL, posR, out rayHit, 1))
+                    // the default layer, so take-off cannot hit the board itself.
+                    if(jumpVelocity < 0f && Physics.Linecast(posL, posR, out rayHit, GameManager.LayerMask_Default))
                     {
                         //落地
                         tplayer.animator.Play("jumpend");
