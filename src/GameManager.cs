@@ -23,18 +23,18 @@ public static class GameManager
 
     public static int nowDays {
         get {
-            // 864000000000 ticks is one day (100 ns ticks), so this is the count of whole local
-            // days since year 1; it changes at local midnight and drives the per-day ad counters.
-            return (int)(DateTime.Now.Ticks / 864000000000);
+            // The count of whole local days since year 1; it changes at local midnight and drives
+            // the per-day ad counters.
+            return (int)(DateTime.Now.Ticks / TimeSpan.TicksPerDay);
         }
     }
     public static long nowTime
     {
         get
         {
-            // Ticks divided by 10000000 gives whole seconds since year 1 in local time, the same
-            // unit as nextDay00Time and sNextSigninTime.
-            return DateTime.Now.Ticks / 10000000;
+            // Whole seconds since year 1 in local time, the same unit as nextDay00Time and
+            // sNextSigninTime.
+            return DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
         }
     }
     public static long nextDay00Time
@@ -44,7 +44,7 @@ public static class GameManager
             // Rounds the current tick count down to the start of today, adds one day and converts
             // to seconds, e.g. any moment on day N gives (N+1)*86400, which is the next local
             // midnight.
-            return (DateTime.Now.Ticks / 864000000000 + 1) * 864000000000/ 10000000;
+            return (DateTime.Now.Ticks / TimeSpan.TicksPerDay + 1) * TimeSpan.TicksPerDay / TimeSpan.TicksPerSecond;
         }
     }
     #region 视频广告
@@ -456,8 +456,7 @@ public static class GameManager
 
     public static void ReduceGem(int count,string type)//埋点方法，宝石花费
     {
-        // Like ReduceGem's coin twin, this can leave a negative balance if the caller skips the
-        // check.
+        // Like ReduceCoin, this can leave a negative balance if the caller skips the check.
         gem -= count;
         GameManager.TrackCostCoins("diamond", type, count, gem);
     }
@@ -772,11 +771,11 @@ public static class GameManager
     }
     public static Transform PlayEffect(string path, Transform parent)
     {
-        return PlayEffect(path, parent, 0.0f).transform;
+        return PlayEffect(path, parent, 0.0f);
     }
     public static Transform PlayEffect(string path)
     {
-        return PlayEffect(path, null).transform;
+        return PlayEffect(path, null);
     }
     public static Transform PlayITOEffect(string name, Color color, Transform parent, float delayDestroy)
     {
