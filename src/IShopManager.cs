@@ -39,7 +39,7 @@ public abstract class IShopManager
         if (level == null) return null;
         SecondaryWeaponTemplate second = level.template.resultRecommendedSecondaryWeapon;
         PrimaryWeaponTemplate primary = level.template.resultRecommendedPrimaryWeapon;
-        SkillTemplate sklll = level.template.resultRecommendedSkill;
+        SkillTemplate skill = level.template.resultRecommendedSkill;
         ShopData weapon = null;
         if (primary != null && ShopManagerPrimaryWeapon.Instance.keyValues.ContainsKey(primary.key))
         {
@@ -65,10 +65,10 @@ public abstract class IShopManager
 
         if (weapon == null)
         {
-            if (sklll != null && ShopManagerSkill.Instance.keyValues.ContainsKey(sklll.key))
+            if (skill != null && ShopManagerSkill.Instance.keyValues.ContainsKey(skill.key))
             {
 
-                weapon = ShopManagerSkill.Instance.keyValues[sklll.key];
+                weapon = ShopManagerSkill.Instance.keyValues[skill.key];
                 if (locked ^ weapon.isLocked)
                 {
                     weapon = null;
@@ -99,24 +99,24 @@ public abstract class IShopManager
         switch (recommendtype)
         {
             case RecommendType.buy:
-                List<ShopData> candicates = new List<ShopData>();
+                List<ShopData> candidates = new List<ShopData>();
 
-                InsertValidWeapons(candicates, ShopManagerPrimaryWeapon.Instance.datas, ShopManagerPrimaryWeapon.Instance.selected);
-                InsertValidWeapons(candicates, ShopManagerSecondaryWeapon.Instance.datas, ShopManagerSecondaryWeapon.Instance.selected);
-                InsertValidWeapons(candicates, ShopManagerSkill.Instance.datas, ShopManagerSkill.Instance.selected);
-                if (candicates.Count > 0)
+                InsertValidWeapons(candidates, ShopManagerPrimaryWeapon.Instance.datas, ShopManagerPrimaryWeapon.Instance.selected);
+                InsertValidWeapons(candidates, ShopManagerSecondaryWeapon.Instance.datas, ShopManagerSecondaryWeapon.Instance.selected);
+                InsertValidWeapons(candidates, ShopManagerSkill.Instance.datas, ShopManagerSkill.Instance.selected);
+                if (candidates.Count > 0)
                 {
-                    int d = int.MaxValue;
-                    foreach (var item in candicates)
+                    int lowestValue = int.MaxValue;
+                    foreach (var item in candidates)
                     {
                         // Lower score wins: each earlier recommendation adds 100, and enum order
                         // breaks ties, so primary beats secondary beats skill. E.g. a primary
                         // shown once scores 100, a new skill scores 2.
                         int value = (int)item.type + item.recommendTimes * 100;//权重
-                        if (value < d)
+                        if (value < lowestValue)
                         {
                             recommendWeapon = item;
-                            d = value;
+                            lowestValue = value;
                         }
                     }
                     // The flag and counter change only when a candidate was found.
@@ -135,9 +135,8 @@ public abstract class IShopManager
 
     private static void InsertValidWeapons<D>(List<ShopData> output, List<D> input, ShopData selected) where D : ShopData
     {
-        foreach (var item in input)
+        foreach (ShopData weapon in input)
         {
-            var weapon = item as ShopData;
             if (!weapon.isLocked && !weapon.getted)
             {
                 // Only items unlocking no earlier than the current selection qualify; with nothing

@@ -95,12 +95,12 @@ public abstract class InteractiveBattery : InteractiveObject
 		{
 			// Lerp factor of 12 per second, so each frame covers a fixed fraction of the remaining
 			// angle; frame-rate dependent but smooth.
-			var tA = Time.deltaTime * 12;
+			var lerpFactor = Time.deltaTime * 12;
 			// 正在开火
 
 			// 横向和纵向按照最近一次玩家操作的角度偏移
-			horizontal.localRotation = Quaternion.Lerp(horizontal.localRotation, Quaternion.Euler(0f, mHorizontalAngles, 0f), tA);
-			vertical.localRotation = Quaternion.Lerp(vertical.localRotation, Quaternion.Euler(mVerticalAngles, 0f, 0f), tA);
+			horizontal.localRotation = Quaternion.Lerp(horizontal.localRotation, Quaternion.Euler(0f, mHorizontalAngles, 0f), lerpFactor);
+			vertical.localRotation = Quaternion.Lerp(vertical.localRotation, Quaternion.Euler(mVerticalAngles, 0f, 0f), lerpFactor);
 			if (!mBatteryMonster)
 			{
 				// 炮管始终对准瞄准位置计算出的目标位置
@@ -209,8 +209,8 @@ public abstract class InteractiveBattery : InteractiveObject
 			var bodyRenderer = YHUtils.FindComponent<SkinnedMeshRenderer>(mBatteryMonster, "enamy_1");
 			// The death effect takes the rider's body colour, so the enamy_1 renderer must exist
 			// before the rider is destroyed.
-			var nBreakLegEffect = GameManager.PlayITOEffect("special_death", bodyRenderer.material.color, null, 2f);
-			nBreakLegEffect.position = transform.position + Vector3.up * 0.75f;
+			var nDeathEffect = GameManager.PlayITOEffect("special_death", bodyRenderer.material.color, null, 2f);
+			nDeathEffect.position = transform.position + Vector3.up * 0.75f;
 			Destroy(mBatteryMonster);
 		}
 	}

@@ -5,26 +5,26 @@ public class InteractiveBatteryGun : InteractiveBattery
 {
 	protected override Vector3 GetAttackTargetPosition()
 	{
-		var raD = Random.Range(0f, 0.05f);
-		var raA = Random.Range(0f, 360f);
+		var distance = Random.Range(0f, 0.05f);
+		var angle = Random.Range(0f, 360f);
 
 		// Random spread up to 0.05 around the camera forward direction. Mathf.Cos and Mathf.Sin
-		// take radians, so raA acts as a random radian value, not degrees.
-		var offset = raD * (mMainCameraTrans.right * Mathf.Cos(raA) + mMainCameraTrans.up * Mathf.Sin(raA));
+		// take radians, so angle acts as a random radian value, not degrees.
+		var offset = distance * (mMainCameraTrans.right * Mathf.Cos(angle) + mMainCameraTrans.up * Mathf.Sin(angle));
 
-		var mRay = new Ray(mMainCameraTrans.position, (mMainCameraTrans.forward + offset).normalized);
+		var ray = new Ray(mMainCameraTrans.position, (mMainCameraTrans.forward + offset).normalized);
 		// Moves the ray origin forward to the turret's depth in camera space, so objects between
 		// the camera and the turret are not hit.
-		mRay.origin = mMainCameraTrans.position + mRay.direction * mMainCameraTrans.worldToLocalMatrix.MultiplyPoint(transform.position).z;
+		ray.origin = mMainCameraTrans.position + ray.direction * mMainCameraTrans.worldToLocalMatrix.MultiplyPoint(transform.position).z;
 
-		if (Physics.Raycast(mRay, out var hit, 30f, cRaycastLayerMask))
+		if (Physics.Raycast(ray, out var hit, 30f, cRaycastLayerMask))
 		{
 			return hit.point;
 		}
 		else
 		{
 			// With no hit, aims at a point 30 units along the ray.
-			return mMainCameraTrans.position + mRay.direction * 30f;
+			return mMainCameraTrans.position + ray.direction * 30f;
 		}
 	}
 

@@ -24,17 +24,17 @@ public class InteractiveBatteryWaterColumn : InteractiveBattery
 
 	protected override Vector3 GetAttackTargetPosition()
 	{
-		var mRay = new Ray(mMainCameraTrans.position, mMainCameraTrans.forward);
+		var ray = new Ray(mMainCameraTrans.position, mMainCameraTrans.forward);
 		// Same depth offset as the gun turret, but with no spread.
-		mRay.origin = mMainCameraTrans.position + mRay.direction * mMainCameraTrans.worldToLocalMatrix.MultiplyPoint(transform.position).z;
+		ray.origin = mMainCameraTrans.position + ray.direction * mMainCameraTrans.worldToLocalMatrix.MultiplyPoint(transform.position).z;
 
-		if (Physics.Raycast(mRay, out var hit, 30f, cRaycastLayerMask))
+		if (Physics.Raycast(ray, out var hit, 30f, cRaycastLayerMask))
 		{
 			return hit.point;
 		}
 		else
 		{
-			return mMainCameraTrans.position + mRay.direction * 30f;
+			return mMainCameraTrans.position + ray.direction * 30f;
 		}
 	}
 

@@ -20,9 +20,9 @@ public class InteractiveSwitchTriggerLava : InteractiveSwitchTrigger
                 mState = value;
                 if (mState == State.active)
                 {
-                    var mbmat = YHUtils.FindComponent<MeshRenderer>(gameObject, "magma").material;
+                    var magmaMaterial = YHUtils.FindComponent<MeshRenderer>(gameObject, "magma").material;
                     // Tweens the "magma" shader float to 1 over 0.3 s.
-                    mbmat.DOFloat(1, "_lenque", 0.3f);
+                    magmaMaterial.DOFloat(1, "_lenque", 0.3f);
 
                     GameManager.PlayITOEffect("Interactive_fire_disappear", transform, 8);
                     SampleSound2D.PlayEffect("1052");

@@ -97,12 +97,12 @@ public class Missile : MonoBehaviour
     private void Update()
     {
         float moveDistanceDelta = speed * Time.deltaTime;
-        RaycastHit mHitInfo;
+        RaycastHit hitInfo;
 
         //碰撞检测
-        if (Physics.Raycast(mSelfTrans.position, mSelfTrans.forward, out mHitInfo, moveDistanceDelta, mLayerMask))
+        if (Physics.Raycast(mSelfTrans.position, mSelfTrans.forward, out hitInfo, moveDistanceDelta, mLayerMask))
         {
-            Bomb(mHitInfo.point, mHitInfo.normal);
+            Bomb(hitInfo.point, hitInfo.normal);
         }
         else
         {

@@ -277,7 +277,7 @@ public abstract class Monster : Roamer
         navMeshObstacle.enabled = true;
     }
 
-    protected virtual void OnFireEvents(string sss)
+    protected virtual void OnFireEvents(string stringParameter)
     {
         if (CanAttackPlayer())
         {

@@ -37,9 +37,9 @@ public class MonsterMopper : Monster
         mMoveEffect.Stop();
     }
 
-    protected override void OnFireEvents(string sss)
+    protected override void OnFireEvents(string stringParameter)
     {
-        base.OnFireEvents(sss);
+        base.OnFireEvents(stringParameter);
         GameManager.PlayEffect3D("1060", transform.position);
         GameManager.PlayITOEffect("bullet_brush", bodyColor, transform, 1);
         SplatManager.instance.Draw2Floor(transform.position + transform.forward, bodyColor, 0.1f + UnityEngine.Random.Range(0, 0.1f), true, "Entities/Brush/splat01");

@@ -36,9 +36,9 @@ public class MonsterSlime : Monster
         mMoveEffect.Stop();
     }
 
-    protected override void OnFireEvents(string sss)
+    protected override void OnFireEvents(string stringParameter)
     {
-        base.OnFireEvents(sss);
+        base.OnFireEvents(stringParameter);
         GameManager.PlayITOEffect("splash_slime_hit", bodyColor, transform, 1);
         SplatManager.instance.Draw2Floor(transform.position + transform.forward, bodyColor, 0.1f + UnityEngine.Random.Range(0, 0.1f), true, "Entities/Brush/splat01");
     }

@@ -37,7 +37,6 @@ public class Obstacle : Entity
 		// 3.
 		hp = (int)(t.hp * LevelManager.instance.level.template.obstacleHPfactor);
 
-		template = t;
 		// center depends on this collider, so the renderer's object needs a Collider.
 		mCollider = GetComponent<Collider>();
 	}

@@ -48,7 +48,7 @@ public abstract class Player : Roamer {
     public Color color { get; protected set; }
     public float pursueRange { get; protected set; } = 0;
     public abstract float attackRange { get; }
-    protected abstract void OnFireEvents(string sss);
+    protected abstract void OnFireEvents(string stringParameter);
     protected InteractiveBattery parentBattery { get; private set; } = null;
 
     public event Action onEnterBattery;

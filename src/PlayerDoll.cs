@@ -40,7 +40,7 @@ public class PlayerDoll : Player {
         animator.SetLayerWeight(1, mHitLayerWeight);
     }
 
-    protected override void OnFireEvents(string sss) {
+    protected override void OnFireEvents(string stringParameter) {
         SplatManager.instance.Draw2Floor(transform.position + transform.forward, color, 0.1f + UnityEngine.Random.Range(0, 0.1F));
         GameManager.PlayITOEffect("bullet_brush", color, transform, 1F);
         GameManager.PlayEffect3D("1060", transform.position);

@@ -42,12 +42,12 @@ public class PlayerMecha : Player {
         GameManager.PlayITOEffect("water_hitmech", color, transform);
     }
 
-    protected override void OnFireEvents(string sss) {
+    protected override void OnFireEvents(string stringParameter) {
         // Hits every entity on the monster layer within damageRadius of the hammer point, except
         // the mech itself.
-        var count = Physics.OverlapSphere(effectPoint.position, damageRadius, GameManager.LayerMask_Monster);
-        for (int i = 0, Count = count.Length; i < Count; i++) {
-            var character = count[i].GetComponent<Entity>();
+        var colliders = Physics.OverlapSphere(effectPoint.position, damageRadius, GameManager.LayerMask_Monster);
+        for (int i = 0, Count = colliders.Length; i < Count; i++) {
+            var character = colliders[i].GetComponent<Entity>();
             if (character && character != this) { character.BeAttack(atk); }
         }
 

@@ -131,7 +131,7 @@ public class WaterColumn : MonoBehaviour
         }
 
         int triangleCount = 0;
-        int vertexCount = 0;
+        int nextSpace = 0;
         vertIndex = 0;
 
         for (int iColumnar = 0; iColumnar < columnarSegments - 1; ++iColumnar)
@@ -139,12 +139,12 @@ public class WaterColumn : MonoBehaviour
             for (int iSpace = 0; iSpace < sectionSegments; ++iSpace)
             {
                 // Wraps the last side back to vertex 0 of the ring so the tube is closed.
-                vertexCount = (iSpace + 1) % sectionSegments;
+                nextSpace = (iSpace + 1) % sectionSegments;
                 triangles[triangleCount++] = vertIndex + iSpace;
-                triangles[triangleCount++] = vertIndex + vertexCount;
-                triangles[triangleCount++] = vertIndex + vertexCount + sectionSegments;
+                triangles[triangleCount++] = vertIndex + nextSpace;
+                triangles[triangleCount++] = vertIndex + nextSpace + sectionSegments;
                 triangles[triangleCount++] = vertIndex + iSpace;
-                triangles[triangleCount++] = vertIndex + vertexCount + sectionSegments;
+                triangles[triangleCount++] = vertIndex + nextSpace + sectionSegments;
                 triangles[triangleCount++] = vertIndex + iSpace + sectionSegments;
             }
 
@@ -232,7 +232,7 @@ public class WaterColumn : MonoBehaviour
 
         //刷新所有骨骼的位置数据
         int idx = 0;
-        float temp = 0;
+        float distanceInSegment = 0;
         Vector3 lastPos = mLastShootOrigin;
 
         // Places bones every segmentLength along the polyline of history points; once the path is
@@ -241,14 +241,14 @@ public class WaterColumn : MonoBehaviour
         {
             for (int iRefPos = idx; iRefPos < columnarSegments - 1; ++iRefPos)
             {
-                if (temp < mRefLengthArray[iRefPos])
+                if (distanceInSegment < mRefLengthArray[iRefPos])
                 {
-                    lastPos = Vector3.Lerp(mRefPoints[iRefPos], mRefPoints[iRefPos + 1], temp / mRefLengthArray[iRefPos]);
-                    temp += segmentLength;
+                    lastPos = Vector3.Lerp(mRefPoints[iRefPos], mRefPoints[iRefPos + 1], distanceInSegment / mRefLengthArray[iRefPos]);
+                    distanceInSegment += segmentLength;
                     break;
                 }
 
-                temp -= mRefLengthArray[iRefPos];
+                distanceInSegment -= mRefLengthArray[iRefPos];
                 idx++;
             }
 

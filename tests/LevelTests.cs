@@ -221,7 +221,7 @@ public class LevelTests : IDisposable
         var next = Workflow(t => { });
         Assert.Same(keyPoint, Runtime.instance.mainTrigger);
         Assert.Same(next, keyPoint.next);
-        Assert.Equal(2, keyPoint.sunNodeCount);
+        Assert.Equal(2, keyPoint.subNodeCount);
         States(State.idle, keyPoint, a, b, c);
         Trigger exited = null;
         keyPoint.onExit = trigger => exited = trigger;

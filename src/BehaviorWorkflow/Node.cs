@@ -34,7 +34,7 @@ namespace BehaviorWorkflow
         public Dependency preDependency;
         List<Node> mSubNodes = new List<Node>();
         public State state { get; private set; }
-        public int sunNodeCount => mSubNodes.Count;
+        public int subNodeCount => mSubNodes.Count;
         public void AddNode(Node node)
         {
             mSubNodes.Add(node);
