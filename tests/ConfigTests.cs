@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 2 (config tables), the parse rules the other jobs rest on, and job 17 (talents).
+/// Config tables, the parse rules the rest of the game rests on, and talents.
 /// </summary>
 public class ConfigTests
 {

@@ -8,8 +8,8 @@ using static ScenePrefabs;
 using WNode = BehaviorWorkflow.Node;
 
 /// <summary>
-/// Job 20 (level controller), job 21 (workflow engine) and its node life-cycle rules, job 22
-/// (workflow steps), job 23 (moves) and job 24 (spawners). The level's KeyPoints and props are
+/// The level controller, the workflow engine and its node life-cycle rules, the workflow steps,
+/// moves and spawners. The level's KeyPoints and props are
 /// built here as the scene would hold them; clips ending are sent as the engine would.
 /// </summary>
 public class LevelTests : IDisposable
@@ -46,7 +46,7 @@ public class LevelTests : IDisposable
         GameObject.Find(panel).transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
     }
 
-    // Job 20
+    // Level controller
 
     [Fact]
     public void LevelControllerMakesThePlayerFollowerAndSightAndPlaysTheTriggersToTheEnd()
@@ -205,7 +205,7 @@ public class LevelTests : IDisposable
         Assert.Equal(1, LevelManager.instance.levelIndex);
     }
 
-    // Job 21 and the node life-cycle rules
+    // Workflow engine and the node life-cycle rules
 
     [Fact]
     public void KeyPointLinksItsNodesRegistersAndRunsThemThroughTheirLifeCycle()
@@ -343,7 +343,7 @@ public class LevelTests : IDisposable
         Assert.True(running.waitingSeconds < left);
     }
 
-    // Job 22
+    // Workflow steps
 
     [Fact]
     public void TalkTaskAndSoundStepsShowTheirLinesAndHintAndPlayTheirSounds()
@@ -450,7 +450,7 @@ public class LevelTests : IDisposable
         Assert.Equal(2, LevelManager.instance.levelIndex);
     }
 
-    // Job 23
+    // Workflow moves
 
     [Fact]
     public void ComeHereWalksThePlayerOnAndStartsItsAiAtTheTerminus()
@@ -627,7 +627,7 @@ public class LevelTests : IDisposable
         Assert.Same(platform.transform, rig.target);
     }
 
-    // Job 24
+    // Spawners
 
     [Fact]
     public void SpawnersKeepTheirMonstersAndObstaclesAndAreDoneWhenAllAreGone()

@@ -7,9 +7,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The meta game as GameManager.Init joins it (jobs 6–19): wallet, ads, analytics, sign-in,
-/// settings and texts, shop, upgrades, recommendations, attributes, levels and the
-/// weapons a run plays with (job 17, talents, is in ConfigTests). Each test starts from a fresh
+/// The meta game as GameManager.Init joins it: wallet, ads, analytics, sign-in, settings and
+/// texts, shop, upgrades, recommendations, attributes, levels and the weapons a run plays with
+/// (talents are in ConfigTests). Each test starts from a fresh
 /// install: cleared saves, a level manager and shop managers rebuilt from them; and leaves none of
 /// its cached state or ad outcomes to the next.
 /// </summary>
@@ -68,7 +68,7 @@ public class MetaTests : IDisposable
         return GameManager.popupLayer.GetComponentsInChildren<Text>(true).Any(t => t.text == text);
     }
 
-    // Job 6
+    // Wallet
     [Fact]
     public void WalletStartsAtTheConstantsAndKeepsNotifiesAndTracksChanges()
     {
@@ -99,7 +99,7 @@ public class MetaTests : IDisposable
         Assert.Equal("diamond", Since(app, from, "gt_cost_coins").Single()["coin_type"]);
     }
 
-    // Job 7
+    // Interstitial ads
     [Fact]
     public void InterstitialShowsOnlyWhenAvailableUnderQuotaPastCooldownAndAtTheOpenLevel()
     {
@@ -154,7 +154,7 @@ public class MetaTests : IDisposable
         Assert.Equal(8, callbacks);
     }
 
-    // Job 8
+    // Rewarded ads
     [Fact]
     public void RewardedAdsReportTheOutcomeWithTipsAndTracking()
     {
@@ -184,7 +184,7 @@ public class MetaTests : IDisposable
         Assert.Equal(tag.ToString(), Assert.Single(Since(app, from, "gt_ad_click"))["ad_position"]);
     }
 
-    // Job 8
+    // Banner and ad clicks
     [Fact]
     public void BannerAndAdClicksFollowTheirLimitsAndRemoteValues()
     {
@@ -229,7 +229,7 @@ public class MetaTests : IDisposable
         Assert.False(GameManager.CanPlayRewardsVideoAds(tag));
     }
 
-    // Job 9
+    // Analytics
     [Fact]
     public void TrackedEventsCarryGroupAppTagAndOneBasedLevel()
     {
@@ -245,7 +245,7 @@ public class MetaTests : IDisposable
         Assert.Equal(new[] { "eventToken" }, app.analytics.Last().Value.Keys);
     }
 
-    // Job 10
+    // Daily sign-in
     [Fact]
     public void SigninLocksUntilTheNextLocalMidnightAcrossARestart()
     {
@@ -273,7 +273,7 @@ public class MetaTests : IDisposable
         Assert.InRange(GameManager.signinRemainingTimes, 1, 86400);
     }
 
-    // Job 11
+    // Settings, guides and texts
     [Fact]
     public void SettingsGuidesAndTexts()
     {
@@ -312,7 +312,7 @@ public class MetaTests : IDisposable
         Assert.Equal("-5000", (-5000).KM());
     }
 
-    // Job 12
+    // Shop catalogue
     [Fact]
     public void ShopCatalogueKeepsTheSelectionAndNotifiesThePreview()
     {
@@ -343,7 +343,7 @@ public class MetaTests : IDisposable
         Assert.Equal(primary.datas[2].key, new ShopManagerPrimaryWeapon().selected.key);
     }
 
-    // Job 13
+    // Getting items
     [Fact]
     public void ItemsAreGotFreeByGemsByAdsAndByIapRestore()
     {
@@ -374,7 +374,7 @@ public class MetaTests : IDisposable
         Assert.True(reloaded[gemItem.key].getted && reloaded[adItem.key].getted && reloaded[iapItem.key].getted);
     }
 
-    // Job 13: an item is locked until the level before its unlock level is passed.
+    // An item is locked until the level before its unlock level is passed.
     [Fact]
     public void ItemsUnlockAtTheirLevel()
     {
@@ -386,7 +386,7 @@ public class MetaTests : IDisposable
         Assert.False(item.isLocked);
     }
 
-    // Job 14
+    // Upgrades
     [Fact]
     public void UpgradesRaiseTheLevelUpToTheLastAndRecomputeAttributes()
     {
@@ -432,7 +432,7 @@ public class MetaTests : IDisposable
         Assert.False(IShopManager.canUpgradePrimaryWeapon);
     }
 
-    // Job 15
+    // Recommendations
     [Fact]
     public void RecommendationsOfferNewWeaponsOnceALevelLowestScoreFirst()
     {
@@ -495,7 +495,7 @@ public class MetaTests : IDisposable
         Assert.Equal(120, slot.value);
     }
 
-    // Job 16
+    // Attributes
     [Fact]
     public void GlobalUnitsReachSetsRegisteredBeforeAndAfter()
     {
@@ -524,7 +524,7 @@ public class MetaTests : IDisposable
         Assert.Null(before[AttributeType.hp]);
     }
 
-    // Job 18
+    // Levels
     [Fact]
     public void LevelsAdvanceAndStepBackWithTheirOwnCounters()
     {
@@ -566,7 +566,7 @@ public class MetaTests : IDisposable
         Assert.Same(loop[1], LevelManager.instance.level.template);
     }
 
-    // Job 19
+    // Playing weapons
     [Fact]
     public void PlayingWeaponsComeFromTheSelectionAndTrialsPlayAtMax()
     {

@@ -5,7 +5,7 @@ using Xunit;
 using static ScenePrefabs;
 
 /// <summary>
-/// Job 25 (monsters) and job 26 (player), with the rules they rest on. Scenes run at level "2"
+/// Monsters and the player, with the rules they rest on. Scenes run at level "2"
 /// (hp factors 1.5); animation clips ending and animation events are sent as the engine would.
 /// </summary>
 public class MonsterSceneTests : IDisposable

@@ -6,8 +6,8 @@ using Xunit;
 using static ScenePrefabs;
 
 /// <summary>
-/// Job 28 (interactive props), job 29 (obstacles and hidden props), job 30 (skill missile) and
-/// job 31 (splat decals). Scenes run at level "2" (hp and attack factors 1.5).
+/// Interactive props, obstacles and hidden props, the skill missile and splat decals. Scenes run
+/// at level "2" (hp and attack factors 1.5).
 /// </summary>
 public class PropSceneTests : IDisposable
 {

@@ -8,8 +8,7 @@ using Xunit;
 using static ScenePrefabs;
 
 /// <summary>
-/// Job 27 (follower and sight), job 32 (combo counter), job 33 (effects and sounds) and job 34
-/// (cheat panel).
+/// The follower and sight, the combo counter, effects and sounds, and the cheat panel.
 /// </summary>
 public class SceneTests : IDisposable
 {
