@@ -159,12 +159,12 @@ public class Bullet : MonoBehaviour
 
                 for (int iEnemy = 0, enemyCount = enemys.Length; iEnemy < enemyCount; ++iEnemy)
                 {
-                    Entity temp = enemys[iEnemy].GetComponent<Entity>();
+                    Entity entity = enemys[iEnemy].GetComponent<Entity>();
 
                     // The directly hit enemy is skipped here so it takes damage only once.
-                    if (temp && temp != enemy)
+                    if (entity && entity != enemy)
                     {
-                        temp.BeAttack(atk);
+                        entity.BeAttack(atk);
                     }
                 }
             }

@@ -93,11 +93,11 @@ public class ComboHits : MonoBehaviour {
 	}
 
 	void Awake(){
-		Text[] ts = this.GetComponentsInChildren<Text> ();
-		foreach (var i in ts) {
+		Text[] texts = this.GetComponentsInChildren<Text> ();
+		foreach (var text in texts) {
 			// Texts named with a leading "@" take their text from StringTemplate.
-			if (i.name.StartsWith ("@")) {
-				i.text = StringTemplate.Tem(i.name).text;
+			if (text.name.StartsWith ("@")) {
+				text.text = StringTemplate.Tem(text.name).text;
 			}
 		}
 	}

@@ -212,15 +212,15 @@ public static class GameManager
         {
             get
             {
-                return PlayerPrefs.GetInt(days, maxTimes);
+                return PlayerPrefs.GetInt(dayKey, maxTimes);
             }
             set
             {
-                PlayerPrefs.SetInt(days, value);
+                PlayerPrefs.SetInt(dayKey, value);
                 PlayerPrefs.Save();
             }
         }
-        private string days
+        private string dayKey
         {
             get
             {

@@ -111,9 +111,9 @@ public class Missile : MonoBehaviour
             Vector3 lookDir = (targetPosition - mSelfTrans.position).normalized;
             // Up vector lies in the plane of the current and desired headings, so the rotation
             // turns along that plane instead of rolling.
-            Vector3 oldRightDir = Vector3.Cross(lookDir, Vector3.Cross(mSelfTrans.forward, lookDir));
+            Vector3 upDir = Vector3.Cross(lookDir, Vector3.Cross(mSelfTrans.forward, lookDir));
             // Turn rate is capped at angularSpeed degrees per second.
-            mSelfTrans.rotation = Quaternion.RotateTowards(mSelfTrans.rotation, Quaternion.LookRotation(lookDir, oldRightDir), Time.deltaTime * angularSpeed);
+            mSelfTrans.rotation = Quaternion.RotateTowards(mSelfTrans.rotation, Quaternion.LookRotation(lookDir, upDir), Time.deltaTime * angularSpeed);
 
             // Missiles that travel over 100 units without hitting anything are removed without
             // exploding.

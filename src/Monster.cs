@@ -104,10 +104,10 @@ public abstract class Monster : Roamer
 
         // strongStates is a comma list of animator state names; empty entries are dropped, so an
         // empty string gives no strong states.
-        var hashs = t.strongStates.Split(new string[] { ",", }, StringSplitOptions.RemoveEmptyEntries);
-        for (int i = 0, max = hashs.Length; i < max; i++)
+        var stateNames = t.strongStates.Split(new string[] { ",", }, StringSplitOptions.RemoveEmptyEntries);
+        for (int i = 0, max = stateNames.Length; i < max; i++)
         {
-            mStateHashs.Add(Animator.StringToHash(hashs[i]));
+            mStateHashs.Add(Animator.StringToHash(stateNames[i]));
         }
 
         liteFSM.Add("spawn", OnSpawnEnter, OnSpawnUpdate, OnSpawnExit);
